@@ -1,0 +1,145 @@
+using ObdaDor.Agent.DAL;
+using ObdaDor.Agent.BL;
+using System;
+using System.Linq;
+using System.Threading;
+using System.Reflection;
+using ObdaDor.Utils;
+using System.ServiceProcess;
+using System.Net.NetworkInformation;
+using System.Threading.Tasks;
+using System.Configuration;
+using System.IO.Pipes;
+using System.Management;
+using ObdaDor.Agent.BO;
+using System.IO;
+
+namespace ObdaDor.Agent.BL
+{
+    public class AgentWorker
+    {
+        private static string _ProcessName = "Renbera.Agent.Worker";
+        private static Thread rptClientThread = null;
+        private static Thread msgClientThread = null;
+
+        static public void Start(string[] args)
+        {
+
+            Logger.WriteInfo("Main", 0, "Worker up ");
+            try
+            {
+                Logger.WriteInfo("Main", 0, "Worker up ConnectionStrings");
+                if (ConfigurationManager.ConnectionStrings["agent_db"] == null)
+                {
+                    Logger.WriteInfo("Main", 0, "Worker up ConnectionStrings get path" + System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));
+
+                    var libDirectory = "data source=" + System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\data\\agent.bs";
+                    Logger.WriteInfo("Main", 0, "Worker up libDirectory-" + libDirectory);
+
+                    System.Configuration.ConnectionStringSettings connectionString = new System.Configuration.ConnectionStringSettings("agent_db", libDirectory);
+                    Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                    var connectionStringsSection = configuration.ConnectionStrings.ConnectionStrings["agent_db"];
+                    if (connectionStringsSection == null)
+                    {
+                        configuration.ConnectionStrings.ConnectionStrings.Add(
+                            new System.Configuration.ConnectionStringSettings()
+                            {
+                                Name = "agent_db",
+                                ConnectionString = libDirectory
+                            });
+                    }
+                    else
+                    {
+                        connectionStringsSection.ConnectionString = libDirectory;
+                    }
+                    configuration.Save(ConfigurationSaveMode.Modified);
+                }
+                Logger.WriteInfo("Main", 0, "Worker up ConnectionStrings");
+
+                Task.Factory.StartNew(() =>
+                {
+                    waitForMessage(args[1]);
+                });
+
+                BackwardCompitability();
+
+                // Delete Backup Files
+                AgentBussiensLogic.DeleteAllBackUpfiles();
+                var specificValue = args[0];
+                Logger.WriteInfo("Main", 0, "specificValue-" + specificValue);
+
+                StartAgentMainThread(specificValue);
+                StartMessagePollingThread(specificValue);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteInfo("Main", 0, "Failed Worker up", ex);
+            }
+
+        }
+
+        private static void BackwardCompitability()
+        {
+            AgentBussiensLogic.BackwardCompibilty();
+        }
+
+        private static void StartAgentMainThread(object cunique)
+        {
+            rptClientThread = new Thread(new ParameterizedThreadStart(AgentBussiensLogic.AgentMainThread));
+            rptClientThread.Start(cunique);
+        }
+
+        private static void StartMessagePollingThread(object cunique)
+        {
+            try
+            {
+                MessagePollingBusinessLogic messagePollingBusinessLogic = new MessagePollingBusinessLogic();
+                msgClientThread = new Thread(messagePollingBusinessLogic.StartPollingLoop);
+                msgClientThread.Start(cunique);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteError("StartMessagePollingThread", 0, "Failed StartPollingLoop", ex);
+            }
+        }
+
+
+        private static void waitForMessage(String handle)
+        {
+            Logger.WriteInfo("Renbera.Agent.Worker pipeClient", 0, "Start Renbera.Agent.Worker pipeClient");
+            NamedPipeServerStream pipeServer = new NamedPipeServerStream(handle, PipeDirection.InOut, 4);
+
+            StreamReader _sr = new StreamReader(pipeServer);
+            StreamWriter _sw = new StreamWriter(pipeServer);
+            string temp;
+
+            while (true)
+            {
+                try
+                {
+                    pipeServer.WaitForConnection();
+                    //Read the request from the client.
+                    temp = _sr.ReadLine();
+                    _sw.WriteLine(AgentBussiensLogic.lastSendData.Ticks.ToString());
+                    _sw.Flush();
+                    // Wait for the client to read.
+                    pipeServer.WaitForPipeDrain();
+
+                }
+                catch (Exception ex)
+                {
+                    throw ex;
+                }
+                finally
+                {
+                    pipeServer.WaitForPipeDrain();
+                    if (pipeServer.IsConnected)
+                    {
+                        pipeServer.Disconnect();
+                    }
+                }
+            }
+        }
+
+    }
+}

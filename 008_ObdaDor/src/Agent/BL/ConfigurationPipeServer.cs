@@ -1,0 +1,282 @@
+using ObdaDor.Agent.BO;
+using ObdaDor.Utils;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.IO.Pipes;
+using System.Management;
+using System.Security.Principal;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace ObdaDor.Agent.BL
+{
+    public class ConfigurationPipeServer
+    {
+        //This determines how many client threads the server can support, 
+        //the number can be increased to support more clients
+        private static int numThreads = 10;
+        private static bool running = true;
+        private static List<WmiTestDetails> WmiTestDetailsList = new List<WmiTestDetails>();
+        public class StreamString
+        {
+            private Stream ioStream;
+            private UnicodeEncoding streamEncoding;
+
+            public StreamString(Stream ioStream)
+            {
+                this.ioStream = ioStream;
+                streamEncoding = new UnicodeEncoding();
+            }
+
+            public string ReadString()
+            {
+                int len = 0;
+
+                len = ioStream.ReadByte() * 256;
+                len += ioStream.ReadByte();
+                byte[] inBuffer = new byte[len];
+                ioStream.Read(inBuffer, 0, len);
+
+                return streamEncoding.GetString(inBuffer);
+            }
+
+            public int WriteString(string outString)
+            {
+                byte[] outBuffer = streamEncoding.GetBytes(outString);
+                int len = outBuffer.Length;
+                if (len > UInt16.MaxValue)
+                {
+                    len = (int)UInt16.MaxValue;
+                }
+                ioStream.WriteByte((byte)(len / 256));
+                ioStream.WriteByte((byte)(len & 255));
+                ioStream.Write(outBuffer, 0, len);
+                ioStream.Flush();
+
+                return outBuffer.Length + 2;
+            }
+        }
+
+        public class ReadFileToStream
+        {
+            private string fn;
+            private StreamString ss;
+
+            public ReadFileToStream(StreamString str, string filename)
+            {
+                fn = filename;
+                ss = str;
+            }
+
+            public void Start()
+            {
+                string contents = File.ReadAllText(fn);
+                ss.WriteString(contents);
+            }
+        }
+
+        public static void Start()
+        {
+            Thread[] servers = new Thread[numThreads];
+
+            Logger.WriteInfo("ConfigurationPipeServer", 0, "\n*** Named pipe server stream with impersonation example ***\n");
+            Logger.WriteInfo("ConfigurationPipeServer", 0, "Waiting for client connect...\n");
+            for (int i = 0; i < numThreads; i++)
+            {
+                servers[i] = new Thread(ServerThread);
+                servers[i].Start();
+            }
+
+            InitializeWmiTestDetailsList();
+            Logger.WriteInfo("ConfigurationPipeServer", 0, "\nServer running.");
+        }
+
+        private static void InitializeWmiTestDetailsList()
+        {
+            string futureDate = ManagementDateTimeConverter.ToDmtfDateTime(DateTime.UtcNow);
+            WmiTestDetailsList.Add(new WmiTestDetails("Select PercentProcessorTime FROM Win32_PerfRawData_PerfProc_Process  WHERE IDProcess = 0",
+                                                                "OSInfo",
+                                                                "Processes"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT ProcessId FROM Win32_Process",
+                                                                "OSInfo",
+                                                                "Processes"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT EventCode FROM Win32_NTLogEvent where EventType = '1' AND TimeGenerated > '" + futureDate + "'",
+                                                                "OSEventLog",
+                                                                "OSEventLog"));
+            WmiTestDetailsList.Add(new WmiTestDetails("Select ProcessorQueueLength FROM Win32_PerfRawData_PerfOS_System",
+                                                                    "OSInfo",
+                                                                    "Cpu"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM Win32_LogicalDisk",
+                                                                "OSInfo",
+                                                                "Disk"));
+            WmiTestDetailsList.Add(new WmiTestDetails("Select Name FROM Win32_PerfRawData_PerfDisk_LogicalDisk",
+                                                                "OSInfo",
+                                                                "Disk"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Caption FROM Win32_OperatingSystem",
+                                                                "OSInfo",
+                                                                "Memory"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT TimeStamp_PerfTime FROM Win32_PerfRawData_PerfOS_Memory",
+                                                                "OSInfo",
+                                                                "Memory"));
+            WmiTestDetailsList.Add(new WmiTestDetails("Select Description from Win32_NetworkAdapterConfiguration",
+                    "OSInfo",
+                    "Network"));
+            WmiTestDetailsList.Add(new WmiTestDetails("Select Description from Win32_NetworkAdapter",
+                    "OSInfo",
+                    "Network"));
+            WmiTestDetailsList.Add(new WmiTestDetails("Select Name FROM Win32_PerfRawData_Tcpip_NetworkInterface",
+                    "OSInfo",
+                    "Network"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM Win32_PageFileUsage",
+                                                                "OSInfo",
+                                                                "Paging"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM Win32_PageFile",
+                                                                "OSInfo",
+                                                                "Paging"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM Win32_Service",
+                                                                "OSInfo",
+                                                                "Services"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Bias FROM  Win32_TimeZone",
+                    "OSInfo",
+                    "TimeZone"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Month FROM  Win32_UTCTime",
+                    "OSInfo",
+                    "TimeZone"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM  Win32_ComputerSystem",
+                    "OSInfo",
+                    "Cpu"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT Name FROM  Win32_Processor",
+                    "OSInfo",
+                    "Cpu"));
+            WmiTestDetailsList.Add(new WmiTestDetails("SELECT InterruptsPerSec FROM  Win32_PerfRawData_PerfOS_Processor",
+                                                                "OSInfo",
+                                                                "Cpu"));
+        }
+
+        public static void Stop()
+        {
+            running = false;
+        }
+
+        //This is the server thread responsible for processing connections on the server side
+        private static void ServerThread(object data)
+        {
+            NamedPipeServerStream pipeServer = null;
+            ServerActionResult returnDataObject = null;
+
+            pipeServer = new NamedPipeServerStream("AimConfiguration", PipeDirection.InOut, numThreads);
+
+            int threadId = Thread.CurrentThread.ManagedThreadId;
+
+            StreamString ss = new StreamString(pipeServer);
+
+
+            while (running)
+            {
+                returnDataObject = new ServerActionResult();
+                // Wait for a client to connect
+                pipeServer.WaitForConnection();
+
+                Logger.WriteInfo("ConfigurationPipeServer", 0, "Client connected on thread[" + threadId + "].");
+                try
+                {
+                    // Read the request from the client.
+                    ss = new StreamString(pipeServer);
+                    // Verify our identity to the connected client using a
+                    // string that the client anticipates.
+
+                    ss.WriteString("I am the one true server!");
+                    string data1 = ss.ReadString();
+                    string[] words = data1.Split('|');
+                    switch (words[0])
+                    {
+                        case "WMI":
+                            Logger.WriteInfo("step 1", 0, "");
+                            ConnectionOptions conOption = new ConnectionOptions();
+                            conOption.Impersonation = ImpersonationLevel.Impersonate;
+
+                            ObdaDor.Utils.WMI wmi = new WMI(conOption, words[1], string.Empty, -1);
+                            ManagementObjectCollection queryCollection = null;
+                            Parallel.ForEach(WmiTestDetailsList, (testDetails) =>
+                            {
+                                try
+                                {
+
+                                    wmi.QueryWMI_CIMV2(testDetails.Command, out queryCollection, string.Empty, "CIMV2");
+                                }catch (Exception e){
+                                   lock (returnDataObject.DataList)
+                                   {
+                                       returnDataObject.DataList.Add(new WmiResultData(testDetails, e.Message));
+                                   }
+                                }
+                            });
+                                                  
+                            break;
+                        case "SQL":
+                            bool hasAdmin = false;
+                            try 
+                            {
+                                using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(words[1]))
+                                {
+                                    conn.Open();
+                                    string query = "SELECT IS_SRVROLEMEMBER ('sysadmin') as 'admin'";
+                                    System.Data.SqlClient.SqlCommand Command = new System.Data.SqlClient.SqlCommand(query, conn);
+                                    Command.CommandType = CommandType.Text;
+                                    using (System.Data.SqlClient.SqlDataReader reader = Command.ExecuteReader())
+                                    {
+                                        if (reader.Read())
+                                        {
+                                            var isAdmin = DAL.DataRecordHelper.GetInt32(reader, "admin");
+                                            hasAdmin = isAdmin == 1;
+                                        }
+                                    }
+                                    conn.Close();
+                                }
+                                if (!hasAdmin)
+                                    returnDataObject.Result = "no admin permission";
+                            }
+                            catch (Exception e) {
+                                returnDataObject.Result = "no connection|" + e;
+                            }
+                            break;
+                        case "ApiHttpRequest":
+                            try
+                            {
+                                returnDataObject.Result = AgentUtils.CheckHttpRequest(ObdaDor.Agent.BL.Properties.Settings.Default.ApiAddress);
+                            }
+                            catch (Exception e) {
+                                returnDataObject.Result += "Error: " + e.Message;
+                            }
+                            break;
+                        default:
+                            break;
+                    }
+
+                    ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject));
+                    pipeServer.WaitForPipeDrain();
+                }
+                catch (IOException e)
+                {
+                    Logger.WriteInfo("ConfigurationPipeServer", 0, "ERROR: " + e.Message);
+                    returnDataObject.Result = e.Message;
+                    if (pipeServer != null && pipeServer.IsConnected)
+                        ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject));
+                }
+                finally
+                {
+                    pipeServer.WaitForPipeDrain();
+                    if (pipeServer.IsConnected)
+                    {
+                        pipeServer.Disconnect();
+                    }
+                }
+            }
+            if (pipeServer != null)
+                pipeServer.Close();
+        }
+    }
+}
