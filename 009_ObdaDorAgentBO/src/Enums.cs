@@ -11,7 +11,8 @@ namespace ObdaDor.Agent.BO
         IIS, 
         Oracle, 
         AWS,
-        Linux
+        Linux,
+        Queue
     }
 
     public enum SchduleType

@@ -16,6 +16,7 @@ using ObdaDor.Utils.Cache;
 using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 
 namespace ObdaDor.Agent.DAL
@@ -101,11 +102,11 @@ namespace ObdaDor.Agent.DAL
             {
                 if (_sqlLiteConnectionString == null)
                 {
-                    // The database path is derived from the entry assembly's folder. That folder
-                    // is lowercased and "configurator" is replaced with "Agent", so both programs
+                    // The database path is derived from the entry assembly's folder, in which
+                    // "configurator" (in any case) is replaced with "Agent", so both programs
                     // open the same file. For example "C:\App\Configurator" gives
-                    // "c:\app\Agent\data\agent.bs".
-                    string sqllitestring = "data source=" + Path.GetDirectoryName(Assembly.GetEntryAssembly().Location).ToLower().Replace("configurator", "Agent") + @"\data\agent.bs";
+                    // "C:\App\Agent\data\agent.bs".
+                    string sqllitestring = "data source=" + Path.Combine(Regex.Replace(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "configurator", "Agent", RegexOptions.IgnoreCase), "data", "agent.bs");
                     string stringTemp = sqllitestring;
                     try
                     {
@@ -114,6 +115,7 @@ namespace ObdaDor.Agent.DAL
                         // message.
                         SQLiteConnection con = new SQLiteConnection(stringTemp);
                         con.Open();
+                        CreateBaseSchema(con);
                         con.Close();
                         _sqlLiteConnectionString = stringTemp;
                     }
@@ -123,6 +125,22 @@ namespace ObdaDor.Agent.DAL
                     }
                 }
                 return _sqlLiteConnectionString;
+            }
+        }
+
+        /// <summary>
+        /// Applies the base schema (agent.sql) to a new database, one without a SYSTEM_SETTING
+        /// table.
+        /// </summary>
+        private static void CreateBaseSchema(SQLiteConnection con)
+        {
+            SQLiteCommand command = new SQLiteCommand("select count(*) from sqlite_master where type='table' and name='SYSTEM_SETTING'", con);
+            if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                return;
+            using (StreamReader reader = new StreamReader(typeof(Repository).Assembly.GetManifestResourceStream("ObdaDor.Agent.DAL.agent.sql")))
+            {
+                command = new SQLiteCommand(reader.ReadToEnd(), con);
+                command.ExecuteNonQuery();
             }
         }
 
@@ -430,21 +448,21 @@ namespace ObdaDor.Agent.DAL
 
                             serversOut = new Dictionary<string, IServer>();
 
-                            // GetAimServerNew only yields Table and Datastore entries, so in
+                            // GetAimServerNew only yields AWS and MSSQL entries, so in
                             // practice only those two cases add anything here. The platform name
                             // is put in front of the key so AIM ids cannot clash with HOST_SERVER
-                            // ids, for example "Table3Host" next to "3Host".
+                            // ids, for example "AWS3Host" next to "3Host".
                             foreach (MonServer s in _aimServers)
                             {
                                 switch (s.PlatformType)
                                 {
-                                    case Platform.Server:
-                                    case Platform.Table:
+                                    case Platform.Windows:
+                                    case Platform.AWS:
                                         serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.Host.ToString(), s as IServer);
                                         break;
-                                    case Platform.Datastore:
+                                    case Platform.MSSQL:
                                     case Platform.Queue:
-                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.DB.ToString(), s as IServer);
+                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.DBServer.ToString(), s as IServer);
                                         break;
                                 }
 
@@ -456,13 +474,13 @@ namespace ObdaDor.Agent.DAL
                                 serversOut.Add(s.Id + ServerType.Host.ToString(), s as IServer);
 
                             foreach (DBServer s in _dbServers)
-                                serversOut.Add(s.Id + ServerType.DB.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.DBServer.ToString(), s as IServer);
 
                             foreach (MonServer s in _networkDevices)
-                                serversOut.Add(s.Id + ServerType.NetworkDevice.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Device.ToString(), s as IServer);
 
                             foreach (MonServer s in _webServers)
-                                serversOut.Add(s.Id + ServerType.Web.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Connection.ToString(), s as IServer);
 
                             foreach (MonServer s in _customQueries)
                                 serversOut.Add(s.Id + ServerType.Query.ToString(), s as IServer);
@@ -510,7 +528,7 @@ namespace ObdaDor.Agent.DAL
                         if (Enum.IsDefined(typeof(Platform), platform))
                         {
                             Platform pType = (Platform)platform;
-                            if (pType != Platform.None)
+                            if (pType != Platform.Basic)
                             {
                                 MonServer ms = null;
 
@@ -519,11 +537,11 @@ namespace ObdaDor.Agent.DAL
                                 switch (pType)
                                 {
 
-                                    case Platform.Table:
+                                    case Platform.AWS:
                                         ms = Serialize.DeserializeObject<RDSService>(Json);
                                         break;
 
-                                    case Platform.Datastore:
+                                    case Platform.MSSQL:
                                         MonServer resultHost = hosts.Where(host => host.Id == HostServerID).FirstOrDefault();
                                         ms = Serialize.DeserializeObject<DBServer>(Json);
                                         (ms as DBServer).HostServer = resultHost;
@@ -1012,7 +1030,7 @@ namespace ObdaDor.Agent.DAL
             // mapped_driver exists only once the upgrade in CreateDBVersionOneOfOne has added that
             // column.
             hs.mapped_driver = DataRecordHelper.GetString(reader, "mapped_driver");
-            hs.PlatformType = Platform.Server;
+            hs.PlatformType = Platform.Windows;
 
             string user = DataRecordHelper.GetString(reader, "win_credential_user_name");
             string password = DataRecordHelper.GetString(reader, "win_credential_password");
@@ -1085,9 +1103,9 @@ namespace ObdaDor.Agent.DAL
             if (hosts != null)
             {
                 HostServer host = hosts.Where(h => h.Id == server.HostServerID).FirstOrDefault();
-                // PopulateHostServer always sets Platform.Server, so every host found here
+                // PopulateHostServer always sets Platform.Windows, so every host found here
                 // qualifies.
-                if (host != null && host.PlatformType == Platform.Server)
+                if (host != null && host.PlatformType == Platform.Windows)
                     server.HostServer = host;
 
             }
@@ -1131,7 +1149,7 @@ namespace ObdaDor.Agent.DAL
                             onceAtTimeSpan = new TimeSpan(int.Parse(onceAtParsed[0]), int.Parse(onceAtParsed[1]), 0);
                         }
 
-                        s = new DailySchdule(id, onceAtTimeSpan, interval, isRepeat ? DailySchdule.DailyType.Every : DailySchdule.DailyType.Once, fromDate);
+                        s = new DailySchdule(id, onceAtTimeSpan, interval, isRepeat ? DailySchdule.DailyType.Every : DailySchdule.DailyType.OnceAt, fromDate);
                         break;
                     }
             }
@@ -1344,7 +1362,7 @@ namespace ObdaDor.Agent.DAL
 
                             switch (dailyType)
                             {
-                                case DailySchdule.DailyType.Once:
+                                case DailySchdule.DailyType.OnceAt:
                                     {
                                         string[] onceAtParsed = childNode.Attributes["OnceAt"].Value.Split(':');
                                         onceAt = new TimeSpan(int.Parse(onceAtParsed[0]), int.Parse(onceAtParsed[1]), 0);
@@ -1468,7 +1486,7 @@ namespace ObdaDor.Agent.DAL
                 // throws KeyNotFoundException. The caller logs it and returns null.
                 DBServer server = new DBServer(id, display, Servers[hostId + ServerType.Host.ToString()] as HostServer, dbConnections[dbconId]);
 
-                Servers.Add(id + ServerType.DB.ToString(), server);
+                Servers.Add(id + ServerType.DBServer.ToString(), server);
             }
         }
 

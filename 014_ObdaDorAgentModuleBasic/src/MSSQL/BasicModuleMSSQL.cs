@@ -185,7 +185,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
                     if (string.IsNullOrWhiteSpace(error))
                         AddQueryPlanNodes(ds, server);
                     else
-                        ObdaDorCache.Instance.ClearCache(ClearCacheType.StartWith, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
+                        ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
 
                 }
 
@@ -194,7 +194,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
             catch (Exception ex)
             {
                 Logger.WriteError("RenbeRa.Agent.Module.MSSQLBASIC",0,"Error on building handels -" + server.DisplayName, ex);
-                ObdaDorCache.Instance.ClearCache(ClearCacheType.StartWith, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
+                ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
             }
         }
 
