@@ -123,7 +123,7 @@ namespace ObdaDor.Agent.BL
                     _sw.WriteLine(AgentBussiensLogic.lastSendData.Ticks.ToString());
                     _sw.Flush();
                     // Wait for the client to read.
-                    pipeServer.WaitForPipeDrain();
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
 
                 }
                 catch (Exception ex)
@@ -132,7 +132,7 @@ namespace ObdaDor.Agent.BL
                 }
                 finally
                 {
-                    pipeServer.WaitForPipeDrain();
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
                     if (pipeServer.IsConnected)
                     {
                         pipeServer.Disconnect();

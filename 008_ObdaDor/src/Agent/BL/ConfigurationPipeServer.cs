@@ -257,7 +257,7 @@ namespace ObdaDor.Agent.BL
                     }
 
                     ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject));
-                    pipeServer.WaitForPipeDrain();
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
                 }
                 catch (IOException e)
                 {
@@ -268,7 +268,7 @@ namespace ObdaDor.Agent.BL
                 }
                 finally
                 {
-                    pipeServer.WaitForPipeDrain();
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
                     if (pipeServer.IsConnected)
                     {
                         pipeServer.Disconnect();

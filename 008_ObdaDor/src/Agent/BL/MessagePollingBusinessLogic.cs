@@ -56,6 +56,7 @@ namespace ObdaDor.Agent.BL
                      if (AgentBussiensLogic.CheckPublicKey(out key) && !String.IsNullOrWhiteSpace(cunique))
                     {
                         ServerModulesManage.Instance.CreateSendBackUpThread(true);
+                        messages = webController.GetMessages(cunique, key.ToString(), AgentBussiensLogic.CompanyIdentifier);
                         webController = null;
                         if (messages != null && messages.Length > 0)
                         {

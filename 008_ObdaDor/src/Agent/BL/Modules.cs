@@ -26,7 +26,7 @@ namespace ObdaDor.Agent.BL
 
         private Modules()
         {
-            pathDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + MODULES_DIRECTORY;
+            pathDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), MODULES_DIRECTORY);
         }
 
         internal ModuleInfo GetModule(string moduleName, IServer Server)
@@ -63,7 +63,7 @@ namespace ObdaDor.Agent.BL
                         // passing the prefix check. Resolving ".." segments in moduleName lets
                         // paths that leave the folder be rejected.
                         string baseDirectory = Path.GetFullPath(pathDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                        string moduleFile = Path.GetFullPath(pathDirectory + "\\" + moduleName + ".dll");
+                        string moduleFile = Path.GetFullPath(Path.Combine(pathDirectory, moduleName + ".dll"));
                         if (!moduleFile.StartsWith(baseDirectory, StringComparison.OrdinalIgnoreCase))
                             throw new ArgumentException("Module path is outside the modules directory.", "moduleName");
 
