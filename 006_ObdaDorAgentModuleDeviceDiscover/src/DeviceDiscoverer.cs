@@ -40,7 +40,7 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
 
                 // RunDiscovery catches its own exceptions and returns them as error XML rather
                 // than throwing.
-                template = RunDiscovery(timeout, server);
+                template = RunDiscovery(timeout, server, options);
 
                 foreach (NetworkDevice nd in netdevices)
                 {
@@ -93,7 +93,7 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
             return true;
         }
 
-        private string RunDiscovery(int timeout, IServer server)
+        private string RunDiscovery(int timeout, IServer server, Dictionary<string, string> options)
         {
             string template = "";
             try
@@ -106,13 +106,16 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
                 // Exceptions raised by the discoverer are subscribed to but not acted on.
                 discoverer.ExceptionRaised += discoverer_ExceptionRaised;
 
+                // The probes go to the broadcast address unless the module's options name another ("address=...").
+                IPAddress address = options != null && options.ContainsKey("address") ? IPAddress.Parse(options["address"]) : IPAddress.Broadcast;
+
                 // Start a discover process for SNMPv1 devices listening on port 161
-                discoverer.Discover(VersionCode.V1, new IPEndPoint(IPAddress.Broadcast, 161), new OctetString("public"), timeout);
+                discoverer.Discover(VersionCode.V1, new IPEndPoint(address, 161), new OctetString("public"), timeout);
                 // Start a discover process for SNMPv2 devices listening on port 161
-                discoverer.Discover(VersionCode.V2, new IPEndPoint(IPAddress.Broadcast, 161), new OctetString("public"), timeout);
+                discoverer.Discover(VersionCode.V2, new IPEndPoint(address, 161), new OctetString("public"), timeout);
 
                 // Start a discover process for SNMPv3 devices listening on port 161
-                discoverer.Discover(VersionCode.V3, new IPEndPoint(IPAddress.Broadcast, 161), null, timeout);
+                discoverer.Discover(VersionCode.V3, new IPEndPoint(address, 161), null, timeout);
             }
             catch (Exception ex)
             {                
