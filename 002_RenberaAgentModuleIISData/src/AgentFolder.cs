@@ -10,11 +10,10 @@ namespace Renbera.Agent.Module.IIS_Data
     /// candidate root folders in order: an environment variable, the registry,
     /// the default install path and finally the folder of this assembly.
     /// </summary>
-    static class AgentFolder
+    static partial class AgentFolder
     {
-        public const string RegistryPath = @"SOFTWARE\Renbera";
+        // RegistryPath and RegistryValueName are declared in 001's part of this class.
         public const string RegistryPath32 = @"SOFTWARE\Wow6432Node\Renbera";
-        public const string RegistryValueName = "ModulesDir";
 
         /// <summary>
         /// Returns the first existing directory that contains subFolder\fileName,
@@ -24,7 +23,7 @@ namespace Renbera.Agent.Module.IIS_Data
         {
             // Candidates are yielded lazily, so later roots (registry, assembly location) are only
             // read if earlier ones fail to contain the file.
-            foreach (var root in Candidates())
+            foreach (var root in RootCandidates())
             {
                 try
                 {
@@ -42,7 +41,7 @@ namespace Renbera.Agent.Module.IIS_Data
         /// <summary>
         /// Yields the candidate root folders, in order of preference.
         /// </summary>
-        private static IEnumerable<string> Candidates()
+        private static IEnumerable<string> RootCandidates()
         {
             var devDir = Environment.GetEnvironmentVariable("RENBERA_INSTALL_DIR");
             // The environment variable points at the install root, so "Modules" is appended;

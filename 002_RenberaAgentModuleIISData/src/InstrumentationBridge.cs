@@ -22,6 +22,17 @@ namespace Renbera.Agent.Module.IIS_Data
         /// <summary>Why the instrumentation is out; null while it runs.</summary>
         public static string OffReason { get; private set; } = "Not started";
 
+        /// <summary>The predicate InstrumentationHost.Start returned; null while it does not run.</summary>
+        private static Func<string, bool> covers;
+
+        /// <summary>True when the instrumentation records the given provider itself ("MSSQL", "Http", ...).</summary>
+        public static bool Covers(string provider)
+        {
+            var predicate = covers;
+            try { return predicate != null && predicate(provider); }
+            catch { return false; }
+        }
+
         public static void TryStart()
         {
             try
@@ -74,6 +85,7 @@ namespace Renbera.Agent.Module.IIS_Data
                 object started = start.Invoke(null, new object[] { Path.Combine(folder, ConfigName), currentRequest, beginAction, endAction, log });
                 // A null return means the host declined to run. Its InactiveReason, if it has one,
                 // becomes the reported reason.
+                covers = started as Func<string, bool>;
                 OffReason = started != null ? null : host.GetProperty("InactiveReason")?.GetValue(null, null) as string ?? "Not started";
             }
             catch (Exception ex) // broken install or version mismatch must not break the module

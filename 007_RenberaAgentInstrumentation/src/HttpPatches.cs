@@ -31,6 +31,8 @@ namespace Renbera.Agent.Instrumentation
             Patch(harmony, typeof(HttpWebRequest).GetMethod("GetResponse", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null), "SyncPrefix", "SyncPostfix", "SyncFinalizer");
             Patch(harmony, typeof(HttpWebRequest).GetMethod("BeginGetResponse", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly), "BeginPrefix", null, "BeginFinalizer");
             Patch(harmony, typeof(HttpWebRequest).GetMethod("EndGetResponse", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly), null, "EndPostfix", "EndFinalizer");
+            // The module's own outbound HTTP listener steps aside for what is recorded here.
+            InstrumentationHost.MarkCovered(InstrumentationHost.KindHttp);
         }
 
         private static void Patch(Harmony harmony, MethodInfo method, string prefix, string postfix, string finalizer)

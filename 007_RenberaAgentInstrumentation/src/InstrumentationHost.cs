@@ -217,6 +217,7 @@ namespace Renbera.Agent.Instrumentation
                     MethodPatches.TryPatch(asm, _harmony);
                     WcfPatches.TryPatch(asm, _harmony);
                     GrpcPatches.TryPatch(asm, _harmony);
+                    HttpPatches.TryPatch(asm, _harmony);
                 }
                 catch (Exception ex)
                 {

@@ -11,7 +11,7 @@ namespace Renbera.Agent.Module.IIS_Data
     /// registry location written by the installer, the default install locations and
     /// finally the folder of this assembly.
     /// </summary>
-    internal static class AgentFolder
+    internal static partial class AgentFolder
     {
         public const string RegistryPath = @"SOFTWARE\Renbera";
         public const string RegistryValueName = "ModulesDir";

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using Renbera.Agent.Module.IIS_Data_V4.OutboundListener;
 using System.Net;
 using WindowsIdentity = System.Security.Principal.WindowsIdentity;
-using Renbera.Agent.Module.IIS_Data_V4.ElasticSearch;
 
 namespace Renbera.Agent.Module.IIS_Data
 {

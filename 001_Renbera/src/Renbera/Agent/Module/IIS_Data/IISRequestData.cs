@@ -1,4 +1,3 @@
-using Renbera.Agent.Module.IIS_Data_V4.ElasticSearch;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

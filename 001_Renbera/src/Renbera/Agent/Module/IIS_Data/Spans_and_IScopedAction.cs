@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using Renbera.Agent.Module.IIS_Data_V4.ElasticSearch;
 using System.Linq;
 using System.Web;
 using static System.Net.Mime.MediaTypeNames;
