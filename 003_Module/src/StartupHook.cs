@@ -52,6 +52,8 @@ internal class StartupHook
                 {
                     checkRequestThread = new Thread(new ThreadStart(CheckRequestDictionary));
                     checkRequestThread.Priority= System.Threading.ThreadPriority.Highest;
+                    // A foreground thread would keep the app's process alive after it stops.
+                    checkRequestThread.IsBackground = true;
                     checkRequestThread.Start();
                 }
                 InitAPMAgent = false;

@@ -24,9 +24,9 @@ namespace Module.HttpListener
             {
                 if (value.Key == "System.Net.Http.Request")
                 {
-                    // The whole event pair is reinterpreted as TypedData, so Request and Timestamp
-                    // are read by field position with no check on what they hold.
-                    var data = GetValueAs<TypedData>(value);
+                    // The payload is reinterpreted as TypedData with no type check; its first field
+                    // must be the request message for this to read correctly.
+                    var data = GetValueAs<TypedData>(value.Value);
                     var request = base.CurrentRequest;
                     if (IsGrpc(data?.Request) && InstrumentationBridge.Covers("grpc"))
                         return;
@@ -75,9 +75,9 @@ namespace Module.HttpListener
             {
                 if (value.Key == "System.Net.Http.Response")
                 {
-                    // The pair is reinterpreted in place the same way as in the request observer,
-                    // with no type check.
-                    var data = GetValueAs<TypedData>(value);
+                    // The payload is reinterpreted the same way as in the request observer, with no
+                    // type check.
+                    var data = GetValueAs<TypedData>(value.Value);
                     object requestId = null;
                     if (data?.Response?.RequestMessage?.Properties?.TryGetValue("requestId", out requestId) == true)
                     {

@@ -73,7 +73,7 @@ namespace Module.SqlEntity
 
                 // With no current request the entry is dropped, and later Executed or Error events
                 // for this command find nothing to update.
-                CurrentRequest?.Actions.Add(entry);
+                CurrentRequest?.AddAction(entry);
             }
             catch (Exception e)
             {
@@ -89,7 +89,7 @@ namespace Module.SqlEntity
                 var commandId = dataType.GetProperty("CommandId")?.GetValue(data)?.ToString();
                 // The first action with a matching Id wins. With a null commandId, only an action
                 // whose Id is also null could match.
-                var entry = CurrentRequest?.Actions.FirstOrDefault(e => e.Id == commandId) as DatabaseAction;
+                var entry = CurrentRequest?.FindAction<DatabaseAction>(e => e.Id == commandId);
                 // Ticks from DateTime.UtcNow, the same clock as StartTime, so EndTime minus
                 // StartTime gives the duration in 100 ns units, e.g. 250000 ticks = 25 ms.
                 if (entry is not null) entry.EndTime = DateTime.UtcNow.Ticks;
@@ -107,7 +107,7 @@ namespace Module.SqlEntity
                 var dataType = data.GetType();
                 var commandId = dataType.GetProperty("CommandId")?.GetValue(data)?.ToString();
                 var exception = dataType.GetProperty("Exception")?.GetValue(data) as Exception;
-                var entry = CurrentRequest?.Actions.FirstOrDefault(e => e.Id == commandId) as DatabaseAction;
+                var entry = CurrentRequest?.FindAction<DatabaseAction>(e => e.Id == commandId);
 
                 if (entry is not null)
                 {
