@@ -79,7 +79,7 @@ namespace ObdaDor.Agent.BL
             {
                 try
                 {
-                    if (reloadConfiguration)
+                    if (reloadConfiguration || rows == null)
                     {
                         Dictionary<int, ISchdule> schedules = Repository.Instance.GetSchedules();
                         modules = Repository.Instance.GetModules().ToDictionary(m => m.ID);
