@@ -290,10 +290,10 @@ namespace ObdaDor.Configuration.App
             bool res = false;
             try
             {
-                if (db.DBConnection.DBConnectionType == DBConnection.ConnectionType.SQLSERVER_WINDOWS
-                || ((db.HostServer as HostServer) != null && (db.HostServer as HostServer).WinCredentials.CredentialTypeValue == WinCredential.CredentialType.OTHER))
+                if (db.DBConnection.DBConnectionType == DBConnection.ConnectionType.Win
+                || ((db.HostServer as HostServer) != null && (db.HostServer as HostServer).WinCredentials.CredentialTypeValue == WinCredential.CredentialType.Custom))
                 {
-                    if ((db.HostServer as HostServer) != null && (db.HostServer as HostServer).WinCredentials.CredentialTypeValue == WinCredential.CredentialType.OTHER)
+                    if ((db.HostServer as HostServer) != null && (db.HostServer as HostServer).WinCredentials.CredentialTypeValue == WinCredential.CredentialType.Custom)
                     {
                         string dom = string.Empty;
                         string user = string.Empty;

@@ -62,14 +62,14 @@ namespace ObdaDor.Configuration.App
                 DBConnection.ConnectionType connectionType; 
                 if (dbCredentialsTypeDropDownList.SelectedIndex == 0)
                 {
-                    connectionType = DBConnection.ConnectionType.NT;
+                    connectionType = DBConnection.ConnectionType.Win;
                     // The server part is the drop-down text, either the bare host or host\instance
                     // from the popup list.
                     connectionString = string.Format("Server={0};Database=tempdb;Trusted_Connection=Yes;Pooling=False", dbIPDropDownList.Text);
                 }
                 else
                 {
-                    connectionType = DBConnection.ConnectionType.User;
+                    connectionType = DBConnection.ConnectionType.DBUser;
                     connectionString = string.Format("Server={0};Database=tempdb;User Id={1};Password={2};Pooling=False", dbIPDropDownList.Text, dbUserNameTextBox.Text, dbPasswordTextBox.Text);
                 }
 
@@ -184,7 +184,7 @@ namespace ObdaDor.Configuration.App
                 dbNameTextBox.Text = DBServerObject.DisplayName;
                 dbIPDropDownList.Text = DBServerObject.DBConnection.IP;
 
-                isNT = DBServerObject.DBConnection.DBConnectionType == DBConnection.ConnectionType.NT;
+                isNT = DBServerObject.DBConnection.DBConnectionType == DBConnection.ConnectionType.Win;
 
                 Text = "Edit SQL";
             }

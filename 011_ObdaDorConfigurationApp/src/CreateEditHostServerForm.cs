@@ -26,7 +26,7 @@ namespace ObdaDor.Configuration.App
             bool isNT = true;
 
             if (HostServerObject != null)
-                isNT = HostServerObject.WinCredentials.CredentialTypeValue == WinCredential.CredentialType.Windows;
+                isNT = HostServerObject.WinCredentials.CredentialTypeValue == WinCredential.CredentialType.NT_AUTHORITY_SYSTEM;
             
             // Index 0 is the Windows item and 1 the Custom item, which the list shows disabled.
             // Changing the index runs SetForm, which also copies the stored values into the
@@ -52,7 +52,7 @@ namespace ObdaDor.Configuration.App
             {
                 WinCredential.CredentialType credentialsType;
                 if (hostCredentialsTypeDropDownList.SelectedIndex == 0)
-                    credentialsType = WinCredential.CredentialType.Windows;
+                    credentialsType = WinCredential.CredentialType.NT_AUTHORITY_SYSTEM;
                 else
                     credentialsType = WinCredential.CredentialType.Custom;
 

@@ -224,9 +224,9 @@ namespace ObdaDor.Configuration.App
 
             string userName = null;
             string password = null;
-            // Only the SqlLogin credential type passes the stored user name and password. Any
+            // Only the Custom credential type passes the stored user name and password. Any
             // other type passes null for both.
-            if (CurrentHostServer.WinCredentials.CredentialTypeValue == WinCredential.CredentialType.SqlLogin)
+            if (CurrentHostServer.WinCredentials.CredentialTypeValue == WinCredential.CredentialType.Custom)
             {
                 userName = CurrentHostServer.WinCredentials.Username;
                 password = CurrentHostServer.WinCredentials.Password;
