@@ -2,8 +2,6 @@ using Renbera.Agent.Module.IIS_Request.Models;
 using ObdaDor.Agent.BL;
 using ObdaDor.Agent.BO;
 using ObdaDor.Agent.Module.Basic;
-using ObdaDor.Agent.Module.Basic.Models.ModuleOption;
-using ObdaDor.Agent.Module.Basic.Results;
 using ObdaDor.Utils;
 using System;
 using System.Net;

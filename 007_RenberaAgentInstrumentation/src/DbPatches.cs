@@ -161,7 +161,8 @@ namespace Renbera.Agent.Instrumentation
         {
             foreach (StackFrame frame in new StackTrace(2, false).GetFrames() ?? new StackFrame[0])
             {
-                MethodBase method = frame.GetMethod();
+                // A patched method runs as Harmony's replacement; its original is the one named.
+                MethodBase method = Harmony.GetOriginalMethodFromStackframe(frame) ?? frame.GetMethod();
                 if (method != null && method.DeclaringType != null && MethodPatches.IsApplicationAssembly(method.DeclaringType.Assembly))
                     return (method.DeclaringType.FullName ?? string.Empty).Replace('+', '.') + "." + method.Name;
             }

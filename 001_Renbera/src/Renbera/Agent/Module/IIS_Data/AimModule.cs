@@ -357,6 +357,11 @@ namespace Renbera.Agent.Module.IIS_Data
 
                         }
 
+                        // The unhandled exception goes onto the request, unless it already has one.
+                        Exception lastError = httpApplication.Server.GetLastError();
+                        if (lastError != null && context.Exception == null)
+                            context.Exception = new ExceptionObject(lastError.Message, lastError.StackTrace);
+
                         lock (lockrequestsDictionary)
                         {
                             requestsQueue.Enqueue(context);
@@ -700,8 +705,7 @@ namespace Renbera.Agent.Module.IIS_Data
                 }
 
                 // Check if we can read the input stream
-                if (request.ReadEntityBodyMode != ReadEntityBodyMode.Classic && 
-                    request.ReadEntityBodyMode != ReadEntityBodyMode.None)
+                if (!EntityBodyReadable(request))
                     return string.Empty;
 
                 // Safely read without consuming the stream
@@ -734,6 +738,16 @@ namespace Renbera.Agent.Module.IIS_Data
                 // tries the read again.
                 return "[Error reading body: " + ex.Message + "]";
             }
+        }
+
+        /// <summary>
+        /// Kept out of ReadRequestBody: Mono's System.Web has no ReadEntityBodyMode, and a method
+        /// that uses it fails as a whole (outside its own try) when it is compiled.
+        /// </summary>
+        private static bool EntityBodyReadable(HttpRequest request)
+        {
+            return request.ReadEntityBodyMode == ReadEntityBodyMode.Classic ||
+                   request.ReadEntityBodyMode == ReadEntityBodyMode.None;
         }
 
         /// <summary>
