@@ -1,27 +1,44 @@
 using ObdaDor.Agent.BL;
 using ObdaDor.Agent.BO;
+using ObdaDor.Configuration.App;
 using Xunit;
 
 namespace MSSQL.Tests
 {
     public class SqlCheckTests
     {
-        // The agent's SQL pipe command (ConfigurationPipeServer, pipe AimConfiguration) as the
-        // configuration app calls it: a sysadmin login passes, a plain login lacks the admin
-        // permission, a wrong password gets no connection.
+        private static DBServer Instance(string user, string password, DBConnection.ConnectionType type)
+        {
+            return new DBServer { DBConnection = new DBConnection(0, StandIn.ConnectionString(user, password), type) };
+        }
+
+        // The configuration app's own check (AppManager.ConnectToSQL with Resources.RenbeRa_Login_check),
+        // which it runs in-process for Windows-auth instances; the stand-in serves SQL logins only,
+        // so the instance gives one.
         [Fact]
-        public void PipeSqlCommandChecksTheLogin()
+        public void InProcessCheckPassesOnlyForSysadmin()
+        {
+            Assert.True(AppManager.CheckRemoteSQL(Instance("sa", "Sa.Pass1", DBConnection.ConnectionType.Win)));
+            Assert.False(AppManager.CheckRemoteSQL(Instance("monitor", "Mon.Pass1", DBConnection.ConnectionType.Win)));
+            Assert.False(AppManager.CheckRemoteSQL(Instance("sa", "nope", DBConnection.ConnectionType.Win)));
+        }
+
+        // A SQL-login instance is checked by the agent: the SQL command on the AimConfiguration
+        // pipe (ConfigurationPipeServer).
+        [Fact]
+        public void PipeCheckPassesOnlyForSysadmin()
         {
             ConfigurationPipeServer.Start();
-            ServerActionResult admin = new ConfigurationPipeClient().Start(new[] { "SQL", StandIn.ConnectionString("sa", "Sa.Pass1") });
-            ServerActionResult plain = new ConfigurationPipeClient().Start(new[] { "SQL", StandIn.ConnectionString("monitor", "Mon.Pass1") });
-            ServerActionResult wrong = new ConfigurationPipeClient().Start(new[] { "SQL", StandIn.ConnectionString("sa", "nope") });
-            ConfigurationPipeServer.Stop();
-
-            Assert.True(string.IsNullOrWhiteSpace(admin.Result), admin.Result);
-            Assert.Equal("no admin permission", plain.Result);
-            Assert.StartsWith("no connection|", wrong.Result);
-            Assert.Contains("Login failed for user 'sa'", wrong.Result);
+            try
+            {
+                Assert.True(AppManager.CheckRemoteSQL(Instance("sa", "Sa.Pass1", DBConnection.ConnectionType.DBUser)));
+                Assert.False(AppManager.CheckRemoteSQL(Instance("monitor", "Mon.Pass1", DBConnection.ConnectionType.DBUser)));
+                Assert.False(AppManager.CheckRemoteSQL(Instance("sa", "nope", DBConnection.ConnectionType.DBUser)));
+            }
+            finally
+            {
+                ConfigurationPipeServer.Stop();
+            }
         }
     }
 }
