@@ -217,6 +217,12 @@ namespace Renbera.Agent.Module.IIS_Data
                     requestData.HttpResponse = response;
                     requestData.StatusCode = response.StatusCode;
                     requestData.Status = response.Status;
+                    // Mono's System.Web sets the 500 of an unhandled error only after EndRequest.
+                    if (application.Context.Error != null && requestData.StatusCode == 200)
+                    {
+                        requestData.StatusCode = 500;
+                        requestData.Status = "500 Internal Server Error";
+                    }
                     requestData.End = true;
                     requestData.EndTime = DateTime.UtcNow ;
                     requestData.EndTimeString = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
