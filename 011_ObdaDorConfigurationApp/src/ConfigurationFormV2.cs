@@ -222,6 +222,7 @@ namespace ObdaDor.Configuration.App
                 {
                     RadPageViewPage hPage = new RadPageViewPage();
                     hPage.Text = hs.Name;
+                    hPage.Name = hs.Id.ToString();
                     // Stays at no_status until UpdateScreen sees all three results from the async
                     // check started below.
                     hPage.Image = Resources.no_status;

@@ -110,10 +110,13 @@ namespace Telerik.WinControls.UI
             }
         }
 
+        /// <summary>
+        /// Mono's RadioButton turns a button without AutoCheck over on a click; here a click
+        /// only checks it.
+        /// </summary>
         protected override void OnClick(EventArgs e)
         {
             IsChecked = true;
-            base.OnClick(e);
         }
 
         void ISupportInitialize.BeginInit() { }

@@ -95,7 +95,7 @@ namespace Telerik.WinControls.UI
             header.Controls.Add(headerIcon);
 
             commands.Dock = DockStyle.Bottom;
-            commands.Height = 44;
+            commands.AutoSize = true;
             commands.FlowDirection = FlowDirection.RightToLeft;
             commands.Padding = new Padding(8);
             AddCommand(cancelButton, "Cancel", (s, e) => { if (Cancel != null) Cancel(this, EventArgs.Empty); });
@@ -151,7 +151,8 @@ namespace Telerik.WinControls.UI
         private void AddCommand(Button button, string text, EventHandler click)
         {
             button.Text = text;
-            button.Size = new Size(100, 28);
+            button.AutoSize = true;
+            button.MinimumSize = new Size(90, 0);
             button.Click += click;
             commands.Controls.Add(button);
         }
