@@ -364,7 +364,7 @@ namespace Renbera.Agent.Module.IIS_Data
                         }
 
                         // The unhandled exception goes onto the request, unless it already has one.
-                        Exception lastError = httpApplication.Server.GetLastError();
+                        Exception lastError = httpApplication.Server.GetLastError()?.GetBaseException();
                         if (lastError != null && context.Exception == null)
                             context.Exception = new ExceptionObject(lastError.Message, lastError.StackTrace);
 
