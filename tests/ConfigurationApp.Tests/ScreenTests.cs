@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using ObdaDor.Agent.BO;
+using ObdaDor.Agent.DAL;
+using ObdaDor.Configuration.App;
+using ObdaDor.Tests;
+using Stubs.CentralServer;
+using Telerik.WinControls.UI;
+using Xunit;
+
+namespace ConfigurationApp.Tests
+{
+    [Collection("ConfigurationApp")]
+    public class ScreenTests
+    {
+        public ScreenTests()
+        {
+            Screens.EnsureDisplay();
+            TestAgent.UseNewDatabase();
+            AppManager.LoadData();
+        }
+
+        private static HostServer AddHost(string name)
+        {
+            // Custom credentials keep the host's WMI check off the agent's pipe.
+            return Repository.Instance.CreateUpdateHostServer(new HostServer { DisplayName = name, Ip = "127.0.0.1", WinCredentials = new WinCredential("user", "pass", WinCredential.CredentialType.Custom) });
+        }
+
+        [Fact]
+        public void MainWindowShowsOnePagePerHostAndKeepsTheSelectedOne()
+        {
+            AddHost("first");
+            AddHost("second");
+            AppManager.LoadData();
+            using (ConfigurationFormV2 form = new ConfigurationFormV2())
+            {
+                RadPageView pages = Screens.Get<RadPageView>(form, "hostsPageView");
+                Screens.Call(form, "SetScreen");
+                Assert.Equal(new[] { "first", "second" }, pages.Pages.Select(p => p.Text));
+                Assert.Equal("first", ((HostPanel)pages.Pages[0].Controls[0]).CurrentHostServer.Name);
+
+                pages.SelectedPage = pages.Pages[1];
+                Screens.Call(form, "SetScreen");
+                Assert.Equal("second", pages.SelectedPage.Text);
+            }
+        }
+
+        [Fact]
+        public void AddHostSavesTheFormAndEditFillsItFromTheStoredHost()
+        {
+            using (ConfigurationFormV2 form = new ConfigurationFormV2())
+            {
+                Screens.WithDialogs(() => Screens.Call(form, "OpenHostForm", true), dialog =>
+                {
+                    Screens.Get<RadTextBox>(dialog, "hostNameTextBox").Text = "web01";
+                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "10.0.0.5";
+                    Screens.Call(dialog, "hostOKButton_Click", null, EventArgs.Empty);
+                });
+                HostServer stored = Repository.Instance.GetHostServers().Single();
+                Assert.Equal("web01", stored.Name);
+                Assert.Equal("10.0.0.5", stored.Ip);
+                Assert.Equal(WinCredential.CredentialType.NT_AUTHORITY_SYSTEM, stored.WinCredentials.CredentialTypeValue);
+
+                // The edit form opens on the stored values, so a save changes only what was edited.
+                Screens.Call(form, "SetScreen");
+                string shownName = null;
+                Screens.WithDialogs(() => Screens.Call(form, "OpenHostForm", false), dialog =>
+                {
+                    shownName = Screens.Get<RadTextBox>(dialog, "hostNameTextBox").Text;
+                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "10.0.0.6";
+                    Screens.Call(dialog, "hostOKButton_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal("web01", shownName);
+                stored = Repository.Instance.GetHostServers().Single();
+                Assert.Equal("web01", stored.Name);
+                Assert.Equal("10.0.0.6", stored.Ip);
+            }
+        }
+
+        [Fact]
+        public void AddingIsRefusedAtTheLicenceLimitsAndEditingIsNot()
+        {
+            AppManager.SaveAccountLicense(new AccountLicenseInfo { HostLimit = 1, SQLLimit = 1 });
+            HostServer host = AddHost("only");
+            DBServer db = Repository.Instance.CreateUpdateDBServer(new DBServer { HostServerID = host.Id, DisplayName = "main", DBConnection = new DBConnection(0, "Server=127.0.0.1;Database=tempdb;Trusted_Connection=Yes;Pooling=False", DBConnection.ConnectionType.Win) });
+            AppManager.LoadData();
+            List<string> dialogs = new List<string>();
+            Action<Form> close = dialog => { dialogs.Add(dialog.GetType().Name); dialog.Close(); };
+
+            using (ConfigurationFormV2 form = new ConfigurationFormV2())
+                Screens.WithDialogs(() => Screens.Call(form, "OpenHostForm", true), close);
+            using (HostPanel panel = new HostPanel(AppManager.Hosts.Single()))
+            {
+                Screens.WithDialogs(() => Screens.Call(panel, "OpenDBForm", 0), close);
+                Screens.WithDialogs(() => Screens.Call(panel, "OpenDBForm", db.Id), close);
+            }
+
+            // The two refusals are message boxes; editing the instance at the limit opens its form.
+            Assert.Equal(3, dialogs.Count);
+            Assert.DoesNotContain("CreateEdit", dialogs[0]);
+            Assert.DoesNotContain("CreateEdit", dialogs[1]);
+            Assert.Equal("CreateEditDBServerForm", dialogs[2]);
+            Assert.Single(Repository.Instance.GetHostServers());
+            Assert.Single(Repository.Instance.GetDBServers(null));
+        }
+
+        [Fact]
+        public void SqlFormBuildsTheConnectionStringOfEachAuthentication()
+        {
+            HostServer host = AddHost("db-host");
+            using (CreateEditDBServerForm form = new CreateEditDBServerForm { HostServerObject = host })
+            {
+                form.Show();
+                Screens.Get<RadTextBox>(form, "dbNameTextBox").Text = "main";
+                Screens.Call(form, "dbOKButton_Click", null, EventArgs.Empty);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Equal(DBConnection.ConnectionType.Win, form.DBServerObject.DBConnection.DBConnectionType);
+                Assert.Equal("Server=127.0.0.1;Database=tempdb;Trusted_Connection=Yes;Pooling=False", form.DBServerObject.DBConnection.ConnectionString);
+            }
+
+            DBServer saved;
+            using (CreateEditDBServerForm form = new CreateEditDBServerForm { HostServerObject = host })
+            {
+                form.Show();
+                Screens.Get<RadTextBox>(form, "dbNameTextBox").Text = "reports";
+                Screens.Get<RadDropDownList>(form, "dbIPDropDownList").Text = @"127.0.0.1\SQLEXPRESS";
+                Screens.Get<RadDropDownList>(form, "dbCredentialsTypeDropDownList").SelectedIndex = 1;
+                Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Text = "monitor";
+                Screens.Get<RadTextBox>(form, "dbPasswordTextBox").Text = "Mon.Pass1";
+                Screens.Call(form, "dbOKButton_Click", null, EventArgs.Empty);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                form.DBServerObject.HostServerID = host.Id;
+                saved = Repository.Instance.CreateUpdateDBServer(form.DBServerObject);
+            }
+            Assert.Equal(@"Server=127.0.0.1\SQLEXPRESS;Database=tempdb;User Id=monitor;Password=Mon.Pass1;Pooling=False", saved.DBConnection.ConnectionString);
+            Assert.Equal(DBConnection.ConnectionType.DBUser, saved.DBConnection.DBConnectionType);
+
+            // Editing opens on SQL Server authentication with the stored login.
+            using (CreateEditDBServerForm form = new CreateEditDBServerForm { HostServerObject = host, DBServerObject = saved })
+            {
+                form.Show();
+                Assert.Equal(1, Screens.Get<RadDropDownList>(form, "dbCredentialsTypeDropDownList").SelectedIndex);
+                Assert.True(Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Enabled);
+                Assert.Equal("monitor", Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Text);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void EmptyFieldsAreRefusedAndCredentialsOnlyWhenTheyAreUsed()
+        {
+            using (CreateEditHostServerForm form = new CreateEditHostServerForm())
+            {
+                form.Show();
+                form.ValidateChildren();
+                ErrorProvider errors = Screens.Get<ErrorProvider>(form, "hostFormErrorProvider");
+                Assert.Equal("Please enter the server name", errors.GetError(Screens.Get<RadTextBox>(form, "hostNameTextBox")));
+                Assert.Equal("Please enter the server IP address", errors.GetError(Screens.Get<RadTextBox>(form, "hostIPTextBox")));
+                Assert.Equal("", errors.GetError(Screens.Get<RadTextBox>(form, "hostUserNameTextBox")));
+                form.Close();
+            }
+            using (CreateEditDBServerForm form = new CreateEditDBServerForm())
+            {
+                form.Show();
+                Screens.Get<RadDropDownList>(form, "dbCredentialsTypeDropDownList").SelectedIndex = 1;
+                Screens.Get<RadTextBox>(form, "dbNameTextBox").Text = "main";
+                Screens.Get<RadDropDownList>(form, "dbIPDropDownList").Text = "127.0.0.1";
+                form.ValidateChildren();
+                ErrorProvider errors = Screens.Get<ErrorProvider>(form, "dbFormErrorProvider");
+                Assert.Equal("", errors.GetError(Screens.Get<RadTextBox>(form, "dbNameTextBox")));
+                Assert.Equal("User Name is required", errors.GetError(Screens.Get<RadTextBox>(form, "dbUserNameTextBox")));
+                Assert.Equal("Password is required", errors.GetError(Screens.Get<RadTextBox>(form, "dbPasswordTextBox")));
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void ActivationIsRefusedByTheLicenceServerAndStoresNothing()
+        {
+            CentralServer central = new CentralServer("http://127.0.0.1:19131/", TestAgent.NewFolder());
+            central.Start();
+            try
+            {
+                Assert.Null(AppManager.ValidateAccount("acme", "PUBKEY-123"));
+                Assert.Null(AppManager.GetAccountLicense());
+                Assert.Equal(string.Empty, Repository.Instance.GetPublicKey());
+            }
+            finally
+            {
+                central.Stop();
+            }
+        }
+    }
+}
