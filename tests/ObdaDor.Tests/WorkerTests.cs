@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Xml.Linq;
+using ObdaDor.Agent.BL;
+using ObdaDor.Agent.BO;
+using Stubs.CentralServer;
+using Xunit;
+
+namespace ObdaDor.Tests
+{
+    [Collection("Agent")]
+    public class WorkerTests
+    {
+        /// <summary>
+        /// Starts a copy of out/Agent as the README starts the agent, with its central server at
+        /// this project's stand-in.
+        /// </summary>
+        private static Process StartWorker(string pipeName)
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "ObdaDor.sln")))
+                root = Path.GetDirectoryName(root);
+            string agent = TestAgent.NewFolder();
+            foreach (string file in Directory.GetFiles(Path.Combine(root, "out", "Agent")))
+                File.Copy(file, Path.Combine(agent, Path.GetFileName(file)));
+            Directory.CreateDirectory(Path.Combine(agent, "data"));
+
+            string config = Path.Combine(agent, "Renbera.Agent.Worker.exe.config");
+            XDocument doc = XDocument.Load(config);
+            foreach (XAttribute address in doc.Descendants("endpoint").Attributes("address"))
+                address.Value = address.Value.Replace("http://127.0.0.1:19036/", TestAgent.CentralServerPrefix);
+            foreach (XElement value in doc.Descendants("setting").Where(s => (string)s.Attribute("name") == "ApiAddress").Elements("value"))
+                value.Value = TestAgent.CentralServerPrefix;
+            doc.Save(config);
+
+            ProcessStartInfo start = new ProcessStartInfo("mono", "Renbera.Agent.Worker.exe " + pipeName)
+            {
+                WorkingDirectory = agent,
+                UseShellExecute = false
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(start);
+        }
+
+        [Fact]
+        public void WorkerSendsItsConfigurationAndAnswersBothPipes()
+        {
+            CentralServer central = new CentralServer(TestAgent.CentralServerPrefix, TestAgent.NewFolder());
+            central.Start();
+            string pipeName = "obdador-test-" + Guid.NewGuid().ToString("N");
+            Process worker = StartWorker(pipeName);
+            try
+            {
+                XElement report = TestAgent.WaitForReport(central.ReportsFolder, "Configuration", 30);
+                Assert.NotNull(report);
+                Assert.Contains(Environment.MachineName, (string)report.Element("DATA").Attribute("cunique"));
+
+                using (NamedPipeClientStream liveness = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
+                {
+                    liveness.Connect(10000);
+                    StreamWriter writer = new StreamWriter(liveness);
+                    writer.WriteLine("alive?");
+                    writer.Flush();
+                    DateTime lastSend = new DateTime(long.Parse(new StreamReader(liveness).ReadLine()));
+                    Assert.InRange(lastSend, DateTime.Now.AddMinutes(-1), DateTime.Now);
+                }
+
+                ServerActionResult api = new ConfigurationPipeClient().Start(new[] { "ApiHttpRequest" });
+                Assert.Equal(string.Empty, api.Result);
+                ServerActionResult sql = new ConfigurationPipeClient().Start(new[] { "SQL", "server=127.0.0.1,1;user id=sa;password=x;Connect Timeout=2" });
+                Assert.StartsWith("no connection|", sql.Result);
+            }
+            finally
+            {
+                if (!worker.HasExited) worker.Kill();
+                worker.WaitForExit();
+                central.Stop();
+            }
+        }
+    }
+}
