@@ -54,13 +54,25 @@ namespace AspNetCore.Tests
         {
             IISRequestData request = await Serve("/call");
 
-            string json;
-            using (var server = new NamedPipeServerStream("aim_iispipe_v2", PipeDirection.In))
+            // The pipe's name is fixed: on Unix its socket goes in TMPDIR, so a folder of its own
+            // keeps this exchange apart from an agent or another test serving that name.
+            string json, tmpDir = Environment.GetEnvironmentVariable("TMPDIR");
+            DirectoryInfo pipeDir = Directory.CreateTempSubdirectory();
+            Environment.SetEnvironmentVariable("TMPDIR", pipeDir.FullName);
+            try
             {
-                Task<bool> send = Task.Run(() => PipeClient.SendRequest(new IISRequestDataList { List = new List<IISRequestData> { request } }));
-                await server.WaitForConnectionAsync(new CancellationTokenSource(10000).Token);
-                json = await new StreamReader(server).ReadToEndAsync();
-                Assert.True(await send);
+                using (var server = new NamedPipeServerStream("aim_iispipe_v2", PipeDirection.In))
+                {
+                    Task<bool> send = Task.Run(() => PipeClient.SendRequest(new IISRequestDataList { List = new List<IISRequestData> { request } }));
+                    await server.WaitForConnectionAsync(new CancellationTokenSource(10000).Token);
+                    json = await new StreamReader(server).ReadToEndAsync();
+                    Assert.True(await send);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", tmpDir);
+                pipeDir.Delete(true);
             }
 
             JsonElement sent = JsonDocument.Parse(json).RootElement.GetProperty("List")[0];
