@@ -1,3 +1,5 @@
+// The example site's pages for the IIS stand-in (Program.cs): one with SQL, an outbound call and a
+// method, one that fails.
 using System;
 using System.Data.SQLite;
 using System.IO;

@@ -39,7 +39,6 @@ namespace ObdaDor.Agent.BL.Actions
                             .ToList();
                 }
                 response.RebuildXML("QUERY");
-                response.Ok = true;
                 if (!string.IsNullOrEmpty(response.Result))
                     report.Add(XElement.Parse(response.Result));
                 ok = true;
