@@ -55,12 +55,12 @@ namespace ConfigurationApp.Tests
                 Screens.WithDialogs(() => Screens.Call(form, "OpenHostForm", true), dialog =>
                 {
                     Screens.Get<RadTextBox>(dialog, "hostNameTextBox").Text = "web01";
-                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "10.0.0.5";
+                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "127.0.0.5";
                     Screens.Call(dialog, "hostOKButton_Click", null, EventArgs.Empty);
                 });
                 HostServer stored = Repository.Instance.GetHostServers().Single();
                 Assert.Equal("web01", stored.Name);
-                Assert.Equal("10.0.0.5", stored.Ip);
+                Assert.Equal("127.0.0.5", stored.Ip);
                 Assert.Equal(WinCredential.CredentialType.NT_AUTHORITY_SYSTEM, stored.WinCredentials.CredentialTypeValue);
 
                 // The edit form opens on the stored values, so a save changes only what was edited.
@@ -69,13 +69,13 @@ namespace ConfigurationApp.Tests
                 Screens.WithDialogs(() => Screens.Call(form, "OpenHostForm", false), dialog =>
                 {
                     shownName = Screens.Get<RadTextBox>(dialog, "hostNameTextBox").Text;
-                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "10.0.0.6";
+                    Screens.Get<RadTextBox>(dialog, "hostIPTextBox").Text = "127.0.0.6";
                     Screens.Call(dialog, "hostOKButton_Click", null, EventArgs.Empty);
                 });
                 Assert.Equal("web01", shownName);
                 stored = Repository.Instance.GetHostServers().Single();
                 Assert.Equal("web01", stored.Name);
-                Assert.Equal("10.0.0.6", stored.Ip);
+                Assert.Equal("127.0.0.6", stored.Ip);
             }
         }
 

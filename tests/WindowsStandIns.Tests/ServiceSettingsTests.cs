@@ -67,11 +67,12 @@ namespace WindowsStandIns.Tests
                     Thread.Sleep(100);
 
                 // The agent's WMI command on the AimConfiguration pipe: this machine answers
-                // every probe; another host is unreachable, so each of the 19 probes fails.
+                // every probe; another host (to the stand-in, an address this machine's interfaces
+                // do not hold) is unreachable, so each of the 19 probes fails.
                 ServerActionResult local = AppManager.CheckRemoteWMI("127.0.0.1", "", "");
                 Assert.True(string.IsNullOrEmpty(local.Result), local.Result);
                 Assert.Empty(local.DataList);
-                ServerActionResult other = AppManager.CheckRemoteWMI("other-host", "", "");
+                ServerActionResult other = AppManager.CheckRemoteWMI("127.0.0.5", "", "");
                 Assert.Equal(19, other.DataList.Count);
                 Assert.Contains("RPC server is unavailable", ((WmiResultData)other.DataList[0]).ErrorMessage);
             }

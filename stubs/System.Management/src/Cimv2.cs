@@ -24,13 +24,17 @@ namespace System.Management
             get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Windows", "services.txt")); }
         }
 
+        /// <summary>
+        /// This machine is ".", localhost, its name and the addresses its interfaces hold (127.0.0.1
+        /// and ::1 on the loopback); any other address, 127.0.0.5 for one, is another host.
+        /// </summary>
         internal static bool IsThisMachine(string host)
         {
             IPAddress address;
             if (host == "." || host.Equals("localhost", StringComparison.OrdinalIgnoreCase) || host.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase))
                 return true;
-            return IPAddress.TryParse(host, out address) && (IPAddress.IsLoopback(address)
-                || NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Any(u => u.Address.Equals(address)));
+            return IPAddress.TryParse(host, out address)
+                && NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Any(u => u.Address.Equals(address));
         }
 
         internal static IEnumerable<ManagementObject> Instances(string className)
