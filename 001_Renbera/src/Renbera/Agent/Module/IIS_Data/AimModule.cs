@@ -217,11 +217,13 @@ namespace Renbera.Agent.Module.IIS_Data
                     requestData.HttpResponse = response;
                     requestData.StatusCode = response.StatusCode;
                     requestData.Status = response.Status;
-                    // Mono's System.Web sets the 500 of an unhandled error only after EndRequest.
+                    // Mono's System.Web sets the status of an unhandled error only after EndRequest:
+                    // an HttpException's own code (404 for a missing page), 500 for any other error.
                     if (application.Context.Error != null && requestData.StatusCode == 200)
                     {
-                        requestData.StatusCode = 500;
-                        requestData.Status = "500 Internal Server Error";
+                        HttpException httpError = application.Context.Error as HttpException;
+                        requestData.StatusCode = httpError != null ? httpError.GetHttpCode() : 500;
+                        requestData.Status = requestData.StatusCode + " " + HttpWorkerRequest.GetStatusDescription(requestData.StatusCode);
                     }
                     requestData.End = true;
                     requestData.EndTime = DateTime.UtcNow ;
