@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using ObdaDor.Agent.BL;
 using ObdaDor.Agent.BO;
@@ -45,6 +46,19 @@ namespace ObdaDor.Tests
             return Process.Start(start);
         }
 
+        /// <summary>The worker's liveness pipe: the time of its last send.</summary>
+        private static DateTime AskLastSend(string pipeName)
+        {
+            using (NamedPipeClientStream liveness = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
+            {
+                liveness.Connect(10000);
+                StreamWriter writer = new StreamWriter(liveness);
+                writer.WriteLine("alive?");
+                writer.Flush();
+                return new DateTime(long.Parse(new StreamReader(liveness).ReadLine()));
+            }
+        }
+
         [Fact]
         public void WorkerSendsItsConfigurationAndAnswersBothPipes()
         {
@@ -58,15 +72,15 @@ namespace ObdaDor.Tests
                 Assert.NotNull(report);
                 Assert.Contains(Environment.MachineName, (string)report.Element("DATA").Attribute("cunique"));
 
-                using (NamedPipeClientStream liveness = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
+                // The stand-in keeps the report before it answers, and the worker records its send
+                // only once that answer is back: ask again until it has.
+                DateTime lastSend = AskLastSend(pipeName);
+                for (int i = 0; i < 50 && lastSend == DateTime.MinValue; i++)
                 {
-                    liveness.Connect(10000);
-                    StreamWriter writer = new StreamWriter(liveness);
-                    writer.WriteLine("alive?");
-                    writer.Flush();
-                    DateTime lastSend = new DateTime(long.Parse(new StreamReader(liveness).ReadLine()));
-                    Assert.InRange(lastSend, DateTime.Now.AddMinutes(-1), DateTime.Now);
+                    Thread.Sleep(200);
+                    lastSend = AskLastSend(pipeName);
                 }
+                Assert.InRange(lastSend, DateTime.Now.AddMinutes(-1), DateTime.Now);
 
                 ServerActionResult api = new ConfigurationPipeClient().Start(new[] { "ApiHttpRequest" });
                 Assert.Equal(string.Empty, api.Result);
