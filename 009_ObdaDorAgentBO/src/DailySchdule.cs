@@ -68,12 +68,16 @@ namespace ObdaDor.Agent.BO
                         at.Hours,
                         at.Minutes, 0);
                     if (fromDate < now)
-                        if (fromDate.TimeOfDay > now.TimeOfDay)
+                        if (daily > now)
                             nextRunTime = daily;
                         else
-                            nextRunTime = fromDate.AddDays(1);
+                            nextRunTime = daily.AddDays(1);
                     else
-                        nextRunTime = fromDate;
+                    {
+                        nextRunTime = fromDate.Date.Add(daily.TimeOfDay);
+                        if (nextRunTime < fromDate)
+                            nextRunTime = nextRunTime.AddDays(1);
+                    }
                     break;
                 case DailyType.Every:
                     // Every starts at the next whole minute after the later of now and fromDate,

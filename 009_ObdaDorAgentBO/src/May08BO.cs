@@ -168,14 +168,16 @@ namespace ObdaDor.Agent.BO
             _UserName = string.Empty;
             _Password = string.Empty;
             _IP = string.Empty;
+            _ConnectionString = string.Empty;
             parsed = false;
         }
 
         /// <summary>
-        /// This constructor sets no Id, and never sets _UserName, _Password or _IP to empty. Keys
-        /// absent from the string therefore stay null here, not empty.
+        /// This constructor never sets _UserName, _Password or _IP to empty. Keys absent from the
+        /// string therefore stay null here, not empty.
         /// </summary>
         public DBConnection(int Id, string connectionString, ConnectionType connectionType)
+            : base(Id)
         {
             this.ConnectionString = connectionString;
             this.DBConnectionType = connectionType;
@@ -440,7 +442,7 @@ namespace ObdaDor.Agent.BO
         /// </summary>
         public string keysessionid
         {
-            get { return session_id.ToString() + creation_time.Ticks; }
+            get { return session_id + creation_time.Ticks; }
         }
 
         public string session_id { get; set; }
@@ -861,12 +863,8 @@ namespace ObdaDor.Agent.BO
 
         public abstract XElement CreateXMLNode();
 
-        /// <summary>
-        /// The property is get-only, so the serializer cannot set it back on read. ServerTypeId
-        /// then yields the default enum value.
-        /// </summary>
         [DataMember]
-        public ServerType ServerType_Value { get; }
+        public ServerType ServerType_Value { get; private set; }
 
         public Platform PlatformType
         {
@@ -900,12 +898,13 @@ namespace ObdaDor.Agent.BO
         }
 
         /// <summary>
-        /// Only this constructor sets the platform to Basic and stores displayName. Note that
-        /// GetXmlAttributes reads the DisplayName property, not this field.
+        /// Only this constructor sets the platform to Basic and stores displayName, in the field
+        /// and in the DisplayName property that GetXmlAttributes reads.
         /// </summary>
         public MonServer(int Id, ServerType ServerTypeId, string displayName) : base(Id)
         {            
             this.displayName = displayName;
+            this.DisplayName = displayName;
             this.ServerType_Value = ServerTypeId;
             this.platformType = Platform.Basic;
         }

@@ -41,7 +41,8 @@ namespace ObdaDor.Agent.BO
             // built.
             if (credentialType == CredentialType.NT_AUTHORITY_SYSTEM)
             {
-                Username = WindowsIdentity.GetCurrent().Name;
+                using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
+                    Username = identity.Name;
                 Password = string.Empty;
             }
             else

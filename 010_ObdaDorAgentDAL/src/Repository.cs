@@ -226,7 +226,7 @@ namespace ObdaDor.Agent.DAL
 
                             query.Append(@" 
                                 insert OR IGNORE into SCHEDULE (id,name,type,is_repeat,once_at,interval,from_date)
-                                values(7,'1 Hour',1,1,null,86400,'2015-03-03');");
+                                values(7,'1 Hour',1,1,null,3600,'2015-03-03');");
 
 
 
@@ -349,10 +349,10 @@ namespace ObdaDor.Agent.DAL
                                     where id = 9;");
 
                         query.Append(@"
-                                    DROP TABLE WEB_SERVER;");
+                                    DROP TABLE IF EXISTS WEB_SERVER;");
 
                         query.Append(@"                                    
-                                CREATE TABLE CONNECTIONS ( 
+                                CREATE TABLE IF NOT EXISTS CONNECTIONS ( 
                                     id           INTEGER PRIMARY KEY AUTOINCREMENT
                                                             NOT NULL
                                                             UNIQUE,
@@ -930,7 +930,12 @@ namespace ObdaDor.Agent.DAL
                 command = new SQLiteCommand(query, con);
                 command.ExecuteNonQuery();
 
-                // Every DB_SERVER row that belongs to this host is deleted as well.
+                // Every DB_SERVER row that belongs to this host is deleted as well, with its module rows.
+                query = @"delete from SERVER_MODULE where server_type=2 and server_id in (select id from DB_SERVER where host_id = @id)";
+                command = new SQLiteCommand(query, con);
+                command.Parameters.AddWithValue("@id", id);
+                command.ExecuteNonQuery();
+
                 query = @"delete from DB_SERVER where host_id =" + id;
                 command = new SQLiteCommand(query, con);
                 command.ExecuteNonQuery();

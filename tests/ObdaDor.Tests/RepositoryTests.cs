@@ -13,16 +13,21 @@ namespace ObdaDor.Tests
         [Fact]
         public void NewDatabaseIsMigratedOnceAndKeepsItsVersion()
         {
-            TestAgent.UseNewDatabase();
+            string db = TestAgent.UseNewDatabase();
             Repository repository = Repository.Instance;
 
             Assert.True(repository.CreateDBVersionOneOfOne(Guid.Empty.ToString(), string.Empty));
             Assert.True(repository.CreateDBVersionOneOfOne(Guid.Empty.ToString(), string.Empty));
+            // Once the account is known, every start runs its step again.
+            TestAgent.Execute(db, "insert into SYSTEM_SETTING (key, value) values ('account_identifier', 'company')");
+            Assert.True(repository.CreateDBVersionOneOfOne(Guid.Empty.ToString(), "company"));
+            Assert.True(repository.CreateDBVersionOneOfOne(Guid.Empty.ToString(), "company"));
 
             Assert.Equal("1.0.0.0", repository.GetSystemSettings()["version"]);
             Assert.Equal(Enumerable.Range(1, 7), repository.GetSchedules().Keys.OrderBy(k => k));
             Assert.Equal(Enumerable.Range(1, 18), repository.GetModules().Select(m => m.ID).OrderBy(k => k));
             Assert.Equal(60000, repository.GetSchedules()[6].milisecToRun);
+            Assert.Equal(3600000, repository.GetSchedules()[7].milisecToRun);
             Assert.Empty(repository.GetServersList());
         }
 
@@ -57,7 +62,7 @@ namespace ObdaDor.Tests
             Assert.True(repository.DeleteHostServer(host.Id));
             ObdaDorCache.Instance.ClearCache(ClearCacheType.ALL, null);
             Assert.Empty(repository.GetServersList());
-            Assert.Equal(7, CountServerModules(db));
+            Assert.Equal(0, CountServerModules(db));
         }
 
         [Fact]

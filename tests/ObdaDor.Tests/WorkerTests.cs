@@ -4,9 +4,11 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using ObdaDor.Agent.BL;
 using ObdaDor.Agent.BO;
+using ObdaDor.Utils;
 using Stubs.CentralServer;
 using Xunit;
 
@@ -55,7 +57,9 @@ namespace ObdaDor.Tests
                 StreamWriter writer = new StreamWriter(liveness);
                 writer.WriteLine("alive?");
                 writer.Flush();
-                return new DateTime(long.Parse(new StreamReader(liveness).ReadLine()));
+                Task<string> answer = new StreamReader(liveness).ReadLineAsync();
+                Assert.True(answer.Wait(10000), "the liveness pipe does not answer");
+                return new DateTime(long.Parse(answer.Result));
             }
         }
 
@@ -71,6 +75,19 @@ namespace ObdaDor.Tests
                 XElement report = TestAgent.WaitForReport(central.ReportsFolder, "Configuration", 30);
                 Assert.NotNull(report);
                 Assert.Contains(Environment.MachineName, (string)report.Element("DATA").Attribute("cunique"));
+
+                // A client that leaves without asking, and a request with no "|" in it, leave both
+                // pipes answering.
+                using (NamedPipeClientStream early = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
+                    early.Connect(10000);
+                using (NamedPipeClientStream raw = new NamedPipeClientStream(".", "AimConfiguration", PipeDirection.InOut))
+                {
+                    raw.Connect(10000);
+                    ConfigurationPipeServer.StreamString request = new ConfigurationPipeServer.StreamString(raw);
+                    request.ReadString();
+                    request.WriteString("WMI");
+                    Assert.NotEmpty(Serialize.DataContractDeSerializer<ServerActionResult>(request.ReadString()).Result);
+                }
 
                 // The stand-in keeps the report before it answers, and the worker records its send
                 // only once that answer is back: ask again until it has.
@@ -93,6 +110,19 @@ namespace ObdaDor.Tests
                 worker.WaitForExit();
                 central.Stop();
             }
+        }
+
+        [Fact]
+        public void ConfigurationPipeAnswersUntilStopped()
+        {
+            ConfigurationPipeServer.Start();
+            Assert.Null(new ConfigurationPipeClient().Start(new[] { "Nothing" }).Result);
+
+            // Its threads end once Stop has woken them.
+            ConfigurationPipeServer.Stop();
+            Thread.Sleep(1000);
+            using (NamedPipeClientStream client = new NamedPipeClientStream(".", "AimConfiguration", PipeDirection.InOut))
+                Assert.Throws<TimeoutException>(() => client.Connect(1000));
         }
     }
 }

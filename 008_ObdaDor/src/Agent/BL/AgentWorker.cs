@@ -115,9 +115,9 @@ namespace ObdaDor.Agent.BL
 
             while (true)
             {
+                pipeServer.WaitForConnection();
                 try
                 {
-                    pipeServer.WaitForConnection();
                     //Read the request from the client.
                     temp = _sr.ReadLine();
                     _sw.WriteLine(AgentBussiensLogic.lastSendData.Ticks.ToString());
@@ -128,15 +128,13 @@ namespace ObdaDor.Agent.BL
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    Logger.WriteError("Renbera.Agent.Worker pipeClient", 0, "Failed to answer the pipe client", ex);
                 }
                 finally
                 {
-                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
-                    if (pipeServer.IsConnected)
-                    {
-                        pipeServer.Disconnect();
-                    }
+                    // A broken pipe must be disconnected too before it can wait for the next client.
+                    if (pipeServer.IsConnected && Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
+                    pipeServer.Disconnect();
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace ObdaDor.Agent.BL
                 {
                     if (!string.IsNullOrEmpty(Args[0]))
                     {
-                        pipeClient = new NamedPipeClientStream(".", "AimConfiguration", PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
+                        pipeClient = new NamedPipeClientStream(".", "AimConfiguration", PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Identification);
                         Logger.WriteInfo("ConfigurationPipeClient", 0, "Connecting to server...");
                         pipeClient.Connect(10000);
                         ConfigurationPipeServer.StreamString ss = new ConfigurationPipeServer.StreamString(pipeClient);

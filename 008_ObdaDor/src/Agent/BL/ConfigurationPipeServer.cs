@@ -38,8 +38,12 @@ namespace ObdaDor.Agent.BL
 
                 len = ioStream.ReadByte() * 256;
                 len += ioStream.ReadByte();
+                if (len < 0)
+                    throw new EndOfStreamException();
                 byte[] inBuffer = new byte[len];
-                ioStream.Read(inBuffer, 0, len);
+                for (int read = 0, count; read < len; read += count)
+                    if ((count = ioStream.Read(inBuffer, read, len - read)) == 0)
+                        throw new EndOfStreamException();
 
                 return streamEncoding.GetString(inBuffer);
             }
@@ -85,13 +89,13 @@ namespace ObdaDor.Agent.BL
 
             Logger.WriteInfo("ConfigurationPipeServer", 0, "\n*** Named pipe server stream with impersonation example ***\n");
             Logger.WriteInfo("ConfigurationPipeServer", 0, "Waiting for client connect...\n");
+            InitializeWmiTestDetailsList();
             for (int i = 0; i < numThreads; i++)
             {
                 servers[i] = new Thread(ServerThread);
                 servers[i].Start();
             }
 
-            InitializeWmiTestDetailsList();
             Logger.WriteInfo("ConfigurationPipeServer", 0, "\nServer running.");
         }
 
@@ -160,6 +164,10 @@ namespace ObdaDor.Agent.BL
         public static void Stop()
         {
             running = false;
+            // A thread waiting for a client sees the flag only once a client connects.
+            for (int i = 0; i < numThreads; i++)
+                using (NamedPipeClientStream client = new NamedPipeClientStream(".", "AimConfiguration"))
+                    try { client.Connect(100); } catch (TimeoutException) { }
         }
 
         //This is the server thread responsible for processing connections on the server side
@@ -200,9 +208,9 @@ namespace ObdaDor.Agent.BL
                             conOption.Impersonation = ImpersonationLevel.Impersonate;
 
                             ObdaDor.Utils.WMI wmi = new WMI(conOption, words[1], string.Empty, -1);
-                            ManagementObjectCollection queryCollection = null;
                             Parallel.ForEach(WmiTestDetailsList, (testDetails) =>
                             {
+                                ManagementObjectCollection queryCollection = null;
                                 try
                                 {
 
@@ -212,6 +220,10 @@ namespace ObdaDor.Agent.BL
                                    {
                                        returnDataObject.DataList.Add(new WmiResultData(testDetails, e.Message));
                                    }
+                                }
+                                finally
+                                {
+                                    if (queryCollection != null) queryCollection.Dispose();
                                 }
                             });
                                                   
@@ -259,20 +271,19 @@ namespace ObdaDor.Agent.BL
                     ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject));
                     if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
                 }
-                catch (IOException e)
+                catch (Exception e)
                 {
                     Logger.WriteInfo("ConfigurationPipeServer", 0, "ERROR: " + e.Message);
                     returnDataObject.Result = e.Message;
+                    // The client may have gone without the pipe knowing it yet.
                     if (pipeServer != null && pipeServer.IsConnected)
-                        ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject));
+                        try { ss.WriteString(ObdaDor.Utils.Serialize.DataContractSerializer<ServerActionResult>(returnDataObject)); } catch (IOException) { }
                 }
                 finally
                 {
-                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
-                    if (pipeServer.IsConnected)
-                    {
-                        pipeServer.Disconnect();
-                    }
+                    // A broken pipe must be disconnected too before it can wait for the next client.
+                    if (pipeServer.IsConnected && Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
+                    pipeServer.Disconnect();
                 }
             }
             if (pipeServer != null)
