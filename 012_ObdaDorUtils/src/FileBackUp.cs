@@ -23,23 +23,26 @@ namespace ObdaDor.Utils
                 try
                 {
 
-                    if (fileKeyNumOfCount.Count > 0)
+                    lock (fileNumber)
                     {
-                        int total = 0;
-                        foreach (var keyAndCount in fileKeyNumOfCount)
+                        if (fileKeyNumOfCount.Count > 0)
                         {
-                            Logger.WriteInfo("fileKeyNumOfCount", 0, "fileKeyNumOfCount -" + keyAndCount.Value.Count, null);
-                            total = total + keyAndCount.Value.Count;
+                            int total = 0;
+                            foreach (var keyAndCount in fileKeyNumOfCount)
+                            {
+                                Logger.WriteInfo("fileKeyNumOfCount", 0, "fileKeyNumOfCount -" + keyAndCount.Value.Count, null);
+                                total = total + keyAndCount.Value.Count;
+                            }
+                            // A total of zero or less means every tracked key is empty, so all keys
+                            // are cleared.
+                            if (total <= 0)
+                            {
+                                fileKeyNumOfCount.Clear();
+                                Logger.WriteInfo("fileKeyNumOfCount", 0, "fileKeyNumOfCount Total-" + fileKeyNumOfCount.Count, null);
+                            }
+                            else
+                                fil = true;
                         }
-                        // A total of zero or less means every tracked key is empty, so all keys
-                        // are cleared.
-                        if (total <= 0)
-                        {
-                            fileKeyNumOfCount.Clear();
-                            Logger.WriteInfo("fileKeyNumOfCount", 0, "fileKeyNumOfCount Total-" + fileKeyNumOfCount.Count, null);
-                        }
-                        else
-                            fil = true;
                     }
                 }
                 catch (Exception ee)
@@ -100,15 +103,15 @@ namespace ObdaDor.Utils
         }
         public void SaveFile(byte[] data, string fileName)
         {
-            // If the key's lock is not taken within 3 seconds, nothing is saved and nothing is
+            // If the key's lock is not taken within 3 seconds, nothing is saved and an error is
             // logged.
-            if (Monitor.TryEnter(fileName, 3000))
+            if (Monitor.TryEnter(string.Intern(fileName), 3000))
             {
                 FileNumbers fileNumbers = GetFileNumbers(fileName);
                 try
                 {
-                    // At the cap this call only deletes the oldest file for the key and drops its
-                    // count; the passed data is not written.
+                    // At the cap the oldest file for the key is deleted first, making room for the
+                    // passed data.
                     if (fileNumbers.Count == 1800)
                     {
                         //File names limit is 1800
@@ -117,14 +120,16 @@ namespace ObdaDor.Utils
                         if (files.Length > 0)
                         {
                             files[0].Delete();
-                            fileKeyNumOfCount[fileName].Count--;
+                            fileNumbers.Count--;
                         }
                     }
-                    else if (fileNumbers.Count < 1800)
+                    if (fileNumbers.Count < 1800)
                     {
                         // Files are named {key}_{LastNumber}.mon, and LastNumber only ever goes up
-                        // here, so names are not reused within a run.
-                        using (FileStream FileStream = new FileStream(FolderPath + @"\" + fileName + '_' + fileKeyNumOfCount[fileName].LastNumber + FILE_TYPE, FileMode.Create, FileAccess.Write))
+                        // here, past the files an earlier run left, so names are not reused.
+                        while (File.Exists(FolderPath + @"\" + fileName + '_' + fileNumbers.LastNumber + FILE_TYPE))
+                            fileNumbers.LastNumber++;
+                        using (FileStream FileStream = new FileStream(FolderPath + @"\" + fileName + '_' + fileNumbers.LastNumber + FILE_TYPE, FileMode.Create, FileAccess.Write))
                         {
                             FileStream.Write(data, 0, data.Length);
                             FileStream.Close();
@@ -140,21 +145,24 @@ namespace ObdaDor.Utils
                 }
                 finally
                 {
-                    Monitor.Exit(fileName);
+                    Monitor.Exit(string.Intern(fileName));
                 }
             }
+            else
+                Logger.WriteError("ObdaDor.Utils.FileBackUp", 0, "Failed to SaveFile, the key is locked - " + fileName);
         }
         public bool ReadFile(FileInfo fileInfo, out byte[] data)
         {
             bool hasReadSuccefully = true;
-            // The key here is the whole name without the extension, so "cpu_5.mon" gives "cpu_5".
+            // The key is the name without the number and the extension, so "cpu_5.mon" gives "cpu".
             string filename = fileInfo.Name.Replace(FILE_TYPE, string.Empty);
+            string key = string.Intern(filename.Substring(0, filename.LastIndexOf(FILE_NAME_DELIMITER)));
             data = null;
             // If the lock times out, nothing is read or deleted, data stays null and true is
             // returned.
-            if (Monitor.TryEnter(filename, 3000))
+            if (Monitor.TryEnter(key, 3000))
             {
-                FileNumbers fileNumbers = GetFileNumbers(filename);
+                FileNumbers fileNumbers = GetFileNumbers(key);
                 try
                 {
                     try
@@ -179,10 +187,11 @@ namespace ObdaDor.Utils
 
                     // Dropping an emptied key keeps FileExists and FileExistsCount from counting
                     // it.
-                    if (fileNumbers.Count == 0)
-                        fileKeyNumOfCount.Remove(filename);
+                    lock (fileNumber)
+                        if (fileNumbers.Count == 0)
+                            fileKeyNumOfCount.Remove(key);
 
-                    Monitor.Exit(filename);
+                    Monitor.Exit(key);
                 }
             }
             return hasReadSuccefully;
@@ -203,18 +212,15 @@ namespace ObdaDor.Utils
         {
             FileNumbers fileNumbers = new FileNumbers();
 
-            if (!fileKeyNumOfCount.ContainsKey(fileName))
+            lock (fileNumber)
             {
-                lock (fileNumber)
+                if (!fileKeyNumOfCount.ContainsKey(fileName))
                 {
-                    if (!fileKeyNumOfCount.ContainsKey(fileName))
-                    {
-                        fileKeyNumOfCount.Add(fileName, new FileNumbers());
-                    }
+                    fileKeyNumOfCount.Add(fileName, new FileNumbers());
                 }
-            }
 
-            return fileKeyNumOfCount[fileName];
+                return fileKeyNumOfCount[fileName];
+            }
         }
     }
 }

@@ -20,7 +20,7 @@ namespace ObdaDor.Utils.Cache
 
         readonly System.Threading.ReaderWriterLock sync;
 
-        readonly Dictionary<string, object> syncObjects;
+        readonly ConcurrentDictionary<string, object> syncObjects;
 
         ConcurrentDictionary<string, CacheObject> cache;
 
@@ -70,7 +70,7 @@ namespace ObdaDor.Utils.Cache
             if (cleanInterval != int.MinValue)
                 cleanUp = new Timer(new TimerCallback(this.CleanUp), null, cleanInterval, cleanInterval);
 
-            syncObjects = new Dictionary<string, object>();
+            syncObjects = new ConcurrentDictionary<string, object>();
             defCacheTime = cacheDefTime;
         }
 
@@ -139,8 +139,8 @@ namespace ObdaDor.Utils.Cache
             finally
             {
                 sync.ReleaseWriterLock();
-                // After the first purge the timer runs on a fixed 5-minute period.
-                cleanUp.Change(TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(5));
+                // The timer runs again on the configured period.
+                cleanUp.Change(cleanInterval, cleanInterval);
             }
         }
 
@@ -207,7 +207,7 @@ namespace ObdaDor.Utils.Cache
                         return syncObject;
 
                     syncObject = new object();
-                    syncObjects.Add(name, syncObject);
+                    syncObjects.TryAdd(name, syncObject);
                     return syncObject;
                 }
             }

@@ -29,7 +29,7 @@ namespace MSSQL.Tests
             CentralServer central = new CentralServer("http://127.0.0.1:19109/", TestAgent.NewFolder());
             central.Start();
             File.WriteAllText(Path.Combine(central.MessagesFolder("agent-1"), "1.xml"),
-                "<MESSAGE action='query_db' serverid='7DBServer'><PROPERTY name='query'>SELECT 'orders' AS name, 42 AS total</PROPERTY></MESSAGE>");
+                "<MESSAGE action='query_db' serverid='7DBServer'><PROPERTY name='query'>SELECT 'orders' AS name, 42 AS total, 'WHERE a &lt; 3 AND b = \"x\" &amp; c' AS text</PROPERTY></MESSAGE>");
             MessagePollingBusinessLogic polling = new MessagePollingBusinessLogic();
             Thread loop = new Thread(polling.StartPollingLoop);
             try
@@ -41,6 +41,7 @@ namespace MSSQL.Tests
                 XElement row = report.Descendants("QUERY").Elements("row").Single();
                 Assert.Equal("orders", (string)row.Attribute("name"));
                 Assert.Equal("42", (string)row.Attribute("total"));
+                Assert.Equal("WHERE a < 3 AND b = \"x\" & c", (string)row.Attribute("text"));
                 Assert.Equal("7", (string)report.Element("DATA").Attribute("serverid"));
             }
             finally

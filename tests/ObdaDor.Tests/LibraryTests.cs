@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using ObdaDor.Agent.BO;
+using ObdaDor.Agent.Module.Basic.MSSQL;
 using ObdaDor.Utils;
 using ObdaDor.Utils.Cache;
 using Xunit;
@@ -33,7 +35,28 @@ namespace ObdaDor.Tests
 
             Assert.Equal(new[] { "first", "second", "third" }, read);
             Assert.Empty(backUp.GetFiles());
+            Assert.Equal(0, backUp.FileExistsCount);
             Assert.False(backUp.FileExists);
+
+            // After a restart the numbering goes on past the files the earlier run left.
+            backUp.SaveFile(Encoding.UTF8.GetBytes("before"), "cpu");
+            backUp = TestAgent.UseNewBackUpFolder(backUp.GetFiles()[0].DirectoryName);
+            backUp.SaveFile(Encoding.UTF8.GetBytes("after"), "cpu");
+            Assert.Equal(new[] { "after", "before" }, backUp.GetFiles().Select(f => File.ReadAllText(f.FullName)).OrderBy(t => t));
+        }
+
+        [Fact]
+        public void FileBackUpAtItsCapDropsTheOldestFileAndKeepsTheNewData()
+        {
+            FileBackUp backUp = TestAgent.UseNewBackUpFolder();
+            for (int i = 0; i < 1800; i++)
+                backUp.SaveFile(Encoding.UTF8.GetBytes("old"), "cpu");
+
+            backUp.SaveFile(Encoding.UTF8.GetBytes("new"), "cpu");
+
+            FileInfo[] files = backUp.GetFiles();
+            Assert.Equal(1800, files.Length);
+            Assert.Contains("new", files.Select(f => File.ReadAllText(f.FullName)));
         }
 
         [Fact]
@@ -72,6 +95,43 @@ namespace ObdaDor.Tests
             ISchdule copy = schedule.Clone();
             Assert.True(copy.ShouldRun(first.AddSeconds(31)));
             Assert.Equal(first.AddSeconds(30), schedule.NextRunTime);
+        }
+
+        [Fact]
+        public void OnceAtScheduleFirstRunsAtItsTimeOfDayFromItsStartDate()
+        {
+            DateTime now = DateTime.UtcNow;
+            // Started weeks ago: the coming run at its time, an hour ago (so tomorrow) or in an hour.
+            foreach (int hours in new[] { 23, 1 })
+            {
+                TimeSpan at = TimeSpan.FromHours((now.Hour + hours) % 24);
+                DateTime next = new DailySchdule(5, at, 0, DailySchdule.DailyType.OnceAt, now.Date.AddDays(-21)).NextRunTime;
+                Assert.InRange(next, now, now.AddDays(1));
+                Assert.Equal(at, next.TimeOfDay);
+            }
+
+            // Starting in three days: at its time on that day.
+            DailySchdule later = new DailySchdule(5, TimeSpan.FromHours(10), 0, DailySchdule.DailyType.OnceAt, now.Date.AddDays(3));
+            Assert.Equal(now.Date.AddDays(3).AddHours(10), later.NextRunTime);
+        }
+
+        [Fact]
+        public void ServerObjectsWriteTheirXmlAndGoThroughTheDataContractSerializer()
+        {
+            HostServer host = new HostServer(3, "web01", "web01", new WinCredential("user", "secret", WinCredential.CredentialType.Custom), "127.0.0.1");
+            Assert.Equal("web01", (string)host.CreateXMLNode().Attribute("displayname"));
+            HostServer copy = Serialize.DataContractDeSerializer<HostServer>(Serialize.DataContractSerializer(host));
+            Assert.Equal(ServerType.Host, copy.ServerType_Value);
+            Assert.Equal("127.0.0.1", copy.Ip);
+
+            Assert.Equal(string.Empty, new DBServer().DBConnection.UserName);
+            Assert.Equal(5, new DBConnection(5, "server=127.0.0.1;user id=sa", DBConnection.ConnectionType.DBUser).Id);
+            Assert.Equal("0", new MSSQLQueryStatsData().keysessionid);
+
+            SessionStats stats = new SessionStats { Sql_Handle = "0x01" };
+            stats.sessions["1"] = new SQLHandleSession { LoginName = "sa", Count = 2 };
+            SessionStats statsCopy = Serialize.DataContractDeSerializer<SessionStats>(Serialize.DataContractSerializer(stats));
+            Assert.Equal("sa", statsCopy.sessionList.Single().LoginName);
         }
     }
 }

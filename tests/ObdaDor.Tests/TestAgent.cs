@@ -56,10 +56,10 @@ namespace ObdaDor.Tests
             return connectionString;
         }
 
-        /// <summary>A FileBackUp that keeps its files in a new folder.</summary>
-        public static FileBackUp UseNewBackUpFolder()
+        /// <summary>A FileBackUp that keeps its files in a new folder, or starts anew on the given one.</summary>
+        public static FileBackUp UseNewBackUpFolder(string folder = null)
         {
-            string folder = NewFolder();
+            folder = folder ?? NewFolder();
             FileBackUp backUp = (FileBackUp)FormatterServices.GetUninitializedObject(typeof(FileBackUp));
             SetField(backUp, "FolderPath", folder);
             SetField(backUp, "hdDirectory", new DirectoryInfo(folder));

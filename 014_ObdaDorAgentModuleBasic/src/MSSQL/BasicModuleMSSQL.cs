@@ -23,7 +23,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
         /// Keyed by server id; the value is part of every plan cache key, so changing it makes all
         /// handles for that server count as new.
         /// </summary>
-        static Dictionary<int, string> ServersRestarts = new Dictionary<int, string>();
+        static ConcurrentDictionary<int, string> ServersRestarts = new ConcurrentDictionary<int, string>();
         static Dictionary<int, string> ServerPriotryCheck = new Dictionary<int, string>();
 
         protected static ConcurrentDictionary<int, List<SqlConnection>> connections = new ConcurrentDictionary<int, List<SqlConnection>>();
@@ -48,7 +48,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
         /// <summary>
         /// Plans waiting to be sent, one queue per server id.
         /// </summary>
-        static Dictionary<int, Queue<XElement>> xElementstoSend = new Dictionary<int, Queue<XElement>>();
+        static ConcurrentDictionary<int, ConcurrentQueue<XElement>> xElementstoSend = new ConcurrentDictionary<int, ConcurrentQueue<XElement>>();
         public List<XElement> GetQueryPlanToSend(DBServer server, MSSQLPlanHandles plan_handles, bool getplans)
         {
             List<XElement> elementstoSend = null;
@@ -102,9 +102,9 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
 
                         for (int i = 0; i < sendcount; i++)
                         {
-                            if (xElementstoSend[server.Id].Count > 0)
+                            XElement xPlanElement;
+                            if (xElementstoSend[server.Id].TryDequeue(out xPlanElement))
                             {
-                                XElement xPlanElement = xElementstoSend[server.Id].Dequeue();
                                 elementstoSend.Add(xPlanElement);
                             }
                             else
@@ -185,7 +185,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
                     if (string.IsNullOrWhiteSpace(error))
                         AddQueryPlanNodes(ds, server);
                     else
-                        ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
+                        ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString() + "_");
 
                 }
 
@@ -194,7 +194,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
             catch (Exception ex)
             {
                 Logger.WriteError("RenbeRa.Agent.Module.MSSQLBASIC",0,"Error on building handels -" + server.DisplayName, ex);
-                ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString());
+                ObdaDorCache.Instance.ClearCache(ClearCacheType.SPECIFIC_KEY_PREFIX, MSSQL_SQL_HANDLE_PLAN_HANDLE + "_" + server.Id.ToString() + "_");
             }
         }
 
@@ -265,7 +265,7 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
                     plan.Add(new XAttribute("query_plan", HttpServerUtility.UrlTokenEncode(ObdaDorZip.ZipDeflate(dr["query_plan"].ToString()))));
 
                     if (!(xElementstoSend.ContainsKey(dbserver.Id)))
-                        xElementstoSend.Add(dbserver.Id, new Queue<XElement>());
+                        xElementstoSend.TryAdd(dbserver.Id, new ConcurrentQueue<XElement>());
 
                     xElementstoSend[dbserver.Id].Enqueue(plan);
                 }
@@ -381,7 +381,7 @@ END
 				SET @sql_handle = CONVERT(VARBINARY(64), @slice, 1);
         END
 
-        SELECT @plan_handle = plan_handle FROM  sys.dm_exec_cached_plans c WHERE c.plan_handle = @plan_handle
+        SET @plan_handle = (SELECT plan_handle FROM  sys.dm_exec_cached_plans c WHERE c.plan_handle = @plan_handle)
 
         IF @plan_handle IS NOT NULL
 

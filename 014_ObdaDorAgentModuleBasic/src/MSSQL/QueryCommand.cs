@@ -46,12 +46,12 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
                         foreach (var field in cols.Where(e=> !e.IsRawTag))
                         {
                             // Only a column named exactly "xml_zip" is deflated and URL-token
-                            // encoded, so it is safe as an attribute value; a null value here
-                            // throws.
+                            // encoded; other values are escaped for the attribute. A null value
+                            // here throws.
                             if (field.Name == "xml_zip")
                                 sb.Append(field.Name + " = \"" + System.Web.HttpServerUtility.UrlTokenEncode(ObdaDor.Utils.ObdaDorZip.ZipDeflate(field.Value.ToString())) + "\" ");
                             else
-                                sb.Append(field.Name + " = \"" + field.Value?.ToString() + "\" ");
+                                sb.Append(field.Name + " = \"" + System.Security.SecurityElement.Escape(field.Value?.ToString()) + "\" ");
 
                         }
                         sb.Append("/>");

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 namespace ObdaDor.Agent.Module.Basic.MSSQL
 {
     [DataContract]
-    [KnownType("SessionStatItem")]
+    [KnownType(typeof(SQLHandleSession))]
     public class SessionStats
     {
         /// <summary>
@@ -89,13 +89,14 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
         [DataMember]
         public Dictionary<string, SQLHandleSession> sessions { get; set; }
         /// <summary>
-        /// Built from the sessions dictionary on every read and has no setter, so the serializer
-        /// writes it but cannot restore it.
+        /// Built from the sessions dictionary on every read. The serializer writes it; on read the
+        /// sessions member restores what it holds, so the setter keeps nothing.
         /// </summary>
         [DataMember]
         public List<SQLHandleSession> sessionList
         {
             get { return sessions.Values.ToList(); }
+            private set { }
         }
     }
 
