@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Data.Common;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using Telerik.WinControls;
@@ -65,12 +66,12 @@ namespace ObdaDor.Configuration.App
                     connectionType = DBConnection.ConnectionType.Win;
                     // The server part is the drop-down text, either the bare host or host\instance
                     // from the popup list.
-                    connectionString = string.Format("Server={0};Database=tempdb;Trusted_Connection=Yes;Pooling=False", dbIPDropDownList.Text);
+                    connectionString = new DbConnectionStringBuilder { { "Server", dbIPDropDownList.Text }, { "Database", "tempdb" }, { "Trusted_Connection", "Yes" }, { "Pooling", "False" } }.ConnectionString;
                 }
                 else
                 {
                     connectionType = DBConnection.ConnectionType.DBUser;
-                    connectionString = string.Format("Server={0};Database=tempdb;User Id={1};Password={2};Pooling=False", dbIPDropDownList.Text, dbUserNameTextBox.Text, dbPasswordTextBox.Text);
+                    connectionString = new DbConnectionStringBuilder { { "Server", dbIPDropDownList.Text }, { "Database", "tempdb" }, { "User Id", dbUserNameTextBox.Text }, { "Password", dbPasswordTextBox.Text }, { "Pooling", "False" } }.ConnectionString;
                 }
 
                 // In edit mode the passed-in object is updated in place. In new mode one is

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using ObdaDor.Agent.BO;
@@ -145,6 +146,20 @@ namespace ConfigurationApp.Tests
                 Assert.True(Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Enabled);
                 Assert.Equal("monitor", Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Text);
                 form.Close();
+            }
+
+            // A password holding ';' and '=' reaches SQL Server as typed.
+            using (CreateEditDBServerForm form = new CreateEditDBServerForm { HostServerObject = host })
+            {
+                form.Show();
+                Screens.Get<RadTextBox>(form, "dbNameTextBox").Text = "audit";
+                Screens.Get<RadDropDownList>(form, "dbCredentialsTypeDropDownList").SelectedIndex = 1;
+                Screens.Get<RadTextBox>(form, "dbUserNameTextBox").Text = "monitor";
+                Screens.Get<RadTextBox>(form, "dbPasswordTextBox").Text = "Mon;Pass=1";
+                Screens.Call(form, "dbOKButton_Click", null, EventArgs.Empty);
+                SqlConnectionStringBuilder sent = new SqlConnectionStringBuilder(form.DBServerObject.DBConnection.ConnectionString);
+                Assert.Equal("Mon;Pass=1", sent.Password);
+                Assert.Equal("monitor", sent.UserID);
             }
         }
 
