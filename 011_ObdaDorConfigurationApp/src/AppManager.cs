@@ -235,6 +235,7 @@ namespace ObdaDor.Configuration.App
             catch (Exception ex)
             {
                 ObdaDor.Utils.Logger.WriteError("ConfigurationForm_v2", 0, "Error WMI check", ex);
+                res.Result = ex.Message;
             }
 
             return res;

@@ -241,6 +241,7 @@ namespace ObdaDor.Configuration.App
                 if (!string.IsNullOrWhiteSpace(result.Result))
                 {
                     WmiErrorMessage = result.Result;
+                    WmiResultcDataList = null;
                     success = false;
                 }
                 else if (result.DataList != null && result.DataList.Count > 0) 

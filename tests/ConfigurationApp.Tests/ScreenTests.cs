@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using ObdaDor.Agent.BL;
 using ObdaDor.Agent.BO;
 using ObdaDor.Agent.DAL;
 using ObdaDor.Configuration.App;
@@ -45,6 +47,53 @@ namespace ConfigurationApp.Tests
                 pages.SelectedPage = pages.Pages[1];
                 Screens.Call(form, "SetScreen");
                 Assert.Equal("second", pages.SelectedPage.Text);
+            }
+        }
+
+        private static void CheckWmi(HostPanel panel)
+        {
+            RadButton button = Screens.Get<RadButton>(panel, "hostCheckWMIButton");
+            Screens.Call(panel, "CheckWMI");
+            for (int i = 0; i < 300 && !button.Enabled; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>The dialog that the WMI status's "More Details" link opens.</summary>
+        private static Form WmiDetails(HostPanel panel)
+        {
+            Form details = null;
+            Screens.WithDialogs(() => Screens.Call(panel, "WmiErrorDetailslinkLabel_LinkClicked", null, null), dialog => { details = dialog; dialog.Close(); });
+            return details;
+        }
+
+        [Fact]
+        public void WmiCheckFailsWhenTheHostIsUnreachableAndDetailsShowTheLatestCheck()
+        {
+            // 127.0.0.5 is another host to the WMI stand-in, one that it cannot reach.
+            HostServer host = Repository.Instance.CreateUpdateHostServer(new HostServer { DisplayName = "far", Ip = "127.0.0.5", WinCredentials = new WinCredential("", "", WinCredential.CredentialType.NT_AUTHORITY_SYSTEM) });
+            ConfigurationPipeServer.Start();
+            try
+            {
+                using (HostPanel panel = new HostPanel(host))
+                {
+                    // Through the agent's pipe each probe fails, and the details list them.
+                    CheckWmi(panel);
+                    Assert.False(panel.WMIStatus);
+                    Assert.IsType<WmiErrorsDetailsForm>(WmiDetails(panel));
+
+                    // With an account of its own the host is checked by the app, which cannot connect.
+                    panel.CurrentHostServer.WinCredentials = new WinCredential("agentuser", "Agent.Pass1", WinCredential.CredentialType.Custom);
+                    CheckWmi(panel);
+                    Assert.False(panel.WMIStatus);
+                    Assert.IsNotType<WmiErrorsDetailsForm>(WmiDetails(panel));
+                }
+            }
+            finally
+            {
+                ConfigurationPipeServer.Stop();
             }
         }
 
