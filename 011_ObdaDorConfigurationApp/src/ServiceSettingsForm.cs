@@ -178,10 +178,11 @@ namespace ObdaDor.Configuration.App
             if (userAccountRadioButton.IsChecked)
             {
                 // The password box still holding the placeholder means the user typed no new
-                // password, so nothing is sent and it counts as success (0).
+                // password, so nothing is sent. That counts as success (0) only when the account
+                // is the service's current one; for another account the error is shown.
                 if (passwordTextBoxControl.Text != "@@@!!!###$$$...")
                     result = AppManager.ChangeServiceSettings(userNameTextBoxControl.Text, passwordTextBoxControl.Text);
-                else
+                else if (userNameTextBoxControl.Text == AppManager.LocalAgent.StartName)
                     result = 0;
             }
             else if (localSystemRadioButton.IsChecked)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -95,6 +96,31 @@ namespace ConfigurationApp.Tests
             {
                 ConfigurationPipeServer.Stop();
             }
+        }
+
+        [Fact]
+        public void ServiceAccountIsReportedUpdatedOnlyWhenItIs()
+        {
+            string services = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Windows", "services.txt"));
+            Directory.CreateDirectory(Path.GetDirectoryName(services));
+            List<string> captions = new List<string>();
+            Action<Form> close = dialog => { captions.Add(dialog.Text); dialog.Close(); };
+            foreach (string account in new[] { "LocalSystem", @".\agentuser" })
+            {
+                File.WriteAllText(services, "Name=RenbeRaAgentService\nDisplayName=RenbeRa Agent Service\nPathName=/bin/true\nStartName=" + account + "\n");
+                using (ServiceSettingsForm form = new ServiceSettingsForm())
+                {
+                    form.Show();
+                    // This account, with its user name and the password box as the form filled it.
+                    Screens.Get<RadRadioButton>(form, "userAccountRadioButton").IsChecked = true;
+                    Screens.Get<RadTextBoxControl>(form, "userNameTextBoxControl").Text = @".\agentuser";
+                    Screens.WithDialogs(() => Screens.Call(form, "okButton_Click", null, EventArgs.Empty), close);
+                    form.Close();
+                }
+            }
+
+            // A new account without its password is not applied; the current one is kept as it is.
+            Assert.Equal(new[] { "Service Change Error", "Service Control" }, captions);
         }
 
         [Fact]
