@@ -240,6 +240,7 @@ namespace ObdaDor.Configuration.App
             }
             else
             {
+                hostsPageView.Pages.Clear();
                 noHost = new NoHostPanel();
                 noHost.Location = new Point(hostPageViewPage.Location.X, hostPageViewPage.Location.Y + 16);
                 noHost.Size = hostPageViewPage.Size;

@@ -33,7 +33,7 @@ namespace ConfigurationApp.Tests
         }
 
         [Fact]
-        public void MainWindowShowsOnePagePerHostAndKeepsTheSelectedOne()
+        public void MainWindowShowsOnePagePerHostKeepsTheSelectedOneAndDropsDeletedOnes()
         {
             AddHost("first");
             AddHost("second");
@@ -48,6 +48,13 @@ namespace ConfigurationApp.Tests
                 pages.SelectedPage = pages.Pages[1];
                 Screens.Call(form, "SetScreen");
                 Assert.Equal("second", pages.SelectedPage.Text);
+
+                // Each host deleted through its panel's Delete Host, confirmed with OK; once the
+                // last is gone no host page is left.
+                for (int i = 0; i < 2; i++)
+                    Screens.WithDialogs(() => Screens.Call(form, "hp_DeleteHostClicked", null, EventArgs.Empty), dialog => dialog.DialogResult = DialogResult.OK);
+                Assert.Empty(Repository.Instance.GetHostServers());
+                Assert.Empty(pages.Pages);
             }
         }
 
