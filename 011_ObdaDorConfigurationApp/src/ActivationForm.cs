@@ -156,12 +156,12 @@ namespace ObdaDor.Configuration.App
 
         private void localSystemRadioButton_ToggleStateChanged(object sender, StateChangedEventArgs args)
         {
-            ToggleServiceAccountRadioGroup(true);//true = localSystem
+            ToggleServiceAccountRadioGroup(args.ToggleState == Telerik.WinControls.Enumerations.ToggleState.On);//true = localSystem
         }
 
         private void userAccountRadioButton_ToggleStateChanged(object sender, StateChangedEventArgs args)
         {
-            ToggleServiceAccountRadioGroup(false);//false = this account
+            ToggleServiceAccountRadioGroup(args.ToggleState != Telerik.WinControls.Enumerations.ToggleState.On);//false = this account
         }
         
         /// <summary>

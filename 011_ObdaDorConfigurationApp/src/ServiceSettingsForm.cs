@@ -92,12 +92,12 @@ namespace ObdaDor.Configuration.App
 
         private void userAccountRadioButton_ToggleStateChanged(object sender, StateChangedEventArgs args)
         {
-            ToggleServiceAccountRadioGroup(false);
+            ToggleServiceAccountRadioGroup(args.ToggleState != Telerik.WinControls.Enumerations.ToggleState.On);
         }
 
         private void localSystemRadioButton_ToggleStateChanged(object sender, StateChangedEventArgs args)
         {
-            ToggleServiceAccountRadioGroup(true);
+            ToggleServiceAccountRadioGroup(args.ToggleState == Telerik.WinControls.Enumerations.ToggleState.On);
         }
 
         #endregion
