@@ -241,6 +241,7 @@ namespace ObdaDor.Configuration.App
             else
             {
                 hostsPageView.Pages.Clear();
+                hostPageViewPage.Controls.Remove(noHost);
                 noHost = new NoHostPanel();
                 noHost.Location = new Point(hostPageViewPage.Location.X, hostPageViewPage.Location.Y + 16);
                 noHost.Size = hostPageViewPage.Size;

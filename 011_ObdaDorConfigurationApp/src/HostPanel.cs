@@ -97,6 +97,7 @@ namespace ObdaDor.Configuration.App
             // handler as "Add New SQL".
             if (dbs == null || dbs.Count == 0)
             {
+                this.splitPanel2.Controls.Remove(noDB);
                 noDB = new NoDBPanel();
                 noDB.Location = this.splitPanel2.Location;
                 noDB.Dock = DockStyle.Fill;
