@@ -272,6 +272,7 @@ namespace ObdaDor.Configuration.App
                 Ping pingSender = new Ping();
 
                 PingReply reply = pingSender.Send(remoteAddress, 5000);
+                pingSender.Dispose();
                 string status = reply.Status.ToString();
                 if (reply.Status == IPStatus.Success)
                     res = true;
@@ -340,6 +341,7 @@ namespace ObdaDor.Configuration.App
                     if (reader.Read())
                         res = ObdaDor.Agent.DAL.DataRecordHelper.GetInt32(reader, "admin") == 1;
                 }
+                command.Dispose();
 
                 con.Close();
             }

@@ -246,6 +246,7 @@ namespace ObdaDor.Configuration.App
                 string error = cmd.StandardError.ReadToEnd();
 
                 cmd.WaitForExit();
+                cmd.Dispose();
 
                 string[] lines = output.Split(':');
                 for (int i = 0; i < lines.Length; i++)
