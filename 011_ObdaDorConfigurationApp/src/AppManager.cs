@@ -70,8 +70,9 @@ namespace ObdaDor.Configuration.App
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ObdaDor.Utils.Logger.WriteError("AppManager", 0, "Failed to read the agent service", ex);
             }
 
             return null;
@@ -148,8 +149,9 @@ namespace ObdaDor.Configuration.App
                     }
                     else result = -2;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ObdaDor.Utils.Logger.WriteError("AppManager", 0, "Failed to change the agent service account", ex);
                 }
                 LoadLocalAgent();
             }
