@@ -94,10 +94,11 @@ internal class StartupHook
     /// <summary>
     /// Every 3 seconds this drains the shared queue, picks requests to report, requeues unfinished
     /// ones and sends the batch. The loop ends when a send fails or the pipe has been failing for 7
-    /// days. Then it waits and calls itself again on the same thread.
+    /// days. Then it waits and starts again from the top (restart), on the same stack frame.
     /// </summary>
     private static void CheckRequestDictionary()
     {
+        restart:
         List<IISRequestData> requestData = new List<IISRequestData>();
         // This thread runs as pt-PT until the first send, and SendRequest then switches it to
         // en-US.
@@ -294,13 +295,13 @@ internal class StartupHook
                 }
                 while (true);
 
-                CheckRequestDictionary();
+                goto restart;
             }
             else
             {
                 System.Threading.Thread.Sleep(10 * 1000); // 10seg
                 Logger.WriteLine("Renbera Clear Request");
-                CheckRequestDictionary();
+                goto restart;
             }
         }
         catch

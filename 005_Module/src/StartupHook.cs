@@ -68,6 +68,7 @@ internal class StartupHook
     /// </summary>
     private static void CheckRequestDictionary()
     {
+        restart:
         List<IISRequestData> iISRequestDatas = new List<IISRequestData>();
         // SendRequest switches this same thread to en-US on its first call, so this culture holds
         // only until then.
@@ -259,14 +260,14 @@ internal class StartupHook
                     }
                 }
 
-                CheckRequestDictionary();
+                goto restart;
             }
             else
             {
                 // When the loop ends without an hour-old failure, it restarts after 10 seconds.
                 Thread.Sleep(10000);
                 Logger.WriteLine("Renbera Clear Request");
-                CheckRequestDictionary();
+                goto restart;
             }
         }
         catch

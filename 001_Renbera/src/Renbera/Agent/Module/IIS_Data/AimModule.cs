@@ -398,12 +398,13 @@ namespace Renbera.Agent.Module.IIS_Data
 
         /// <summary>
         /// Background loop: about every 3 seconds it drains the queue, puts requests that are still
-        /// running back, and sends the selected batch over the pipe. When the loop ends it calls
-        /// itself again, so each restart adds a stack frame.
+        /// running back, and sends the selected batch over the pipe. When the loop ends it starts
+        /// again from the top (restart), on the same stack frame.
         /// </summary>
         private void CheckRequestDictionary()
         {
 
+            restart:
             List<IISRequestData> requestDatas = new List<IISRequestData>();
             try
             {
@@ -669,7 +670,7 @@ namespace Renbera.Agent.Module.IIS_Data
 
                     }
 
-                    CheckRequestDictionary();
+                    goto restart;
                 }
                 else
                 {
@@ -682,7 +683,7 @@ namespace Renbera.Agent.Module.IIS_Data
                         requestsQueue.Clear();
                     }
                     Thread.Sleep(3000);
-                    CheckRequestDictionary();
+                    goto restart;
                 }
             }
             catch { }
