@@ -228,6 +228,7 @@ namespace Renbera.Agent.Module.IIS_Data
                     requestData.End = true;
                     requestData.EndTime = DateTime.UtcNow ;
                     requestData.EndTimeString = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+                    requestData.ResponseHeaderValues = new System.Collections.Specialized.NameValueCollection(response.Headers);
                     try
                     {
                         requestData.ResponseMessage = response.Output.ToString();
@@ -961,6 +962,7 @@ namespace Renbera.Agent.Module.IIS_Data
                     requestData.End = true;
                     requestData.EndTime = DateTime.UtcNow;
                     requestData.EndTimeString = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+                    requestData.ResponseHeaderValues = new System.Collections.Specialized.NameValueCollection(response.Headers);
                     try
                     {
                         requestData.ResponseMessage = response.Output.ToString();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Linq;
 using System.Web;
@@ -14,8 +15,9 @@ namespace Renbera.Agent.Module.IIS_Data
 
     /// <summary>
     /// One monitored request. It is shared between request threads and the drain thread, and
-    /// serialised with Json.NET. The HttpRequest, HttpResponse and Watcher properties are marked
-    /// JsonIgnore, and the header properties are read from those live objects.
+    /// serialised with Json.NET. The HttpRequest, HttpResponse, ResponseHeaderValues and Watcher
+    /// properties are marked JsonIgnore; RequestHeaders is read from the live request, and
+    /// ResponseHeaders from the copy in ResponseHeaderValues.
     /// </summary>
     public class IISRequestData
     {
@@ -53,11 +55,11 @@ namespace Renbera.Agent.Module.IIS_Data
             get
             {
                 Dictionary<string, string> ks = new Dictionary<string, string>();
-                if (HttpResponse != null)
+                if (ResponseHeaderValues != null)
                 {
-                    foreach (var k in HttpResponse.Headers.Keys)
+                    foreach (var k in ResponseHeaderValues.Keys)
                     {
-                        ks.Add(k.ToString(), HttpResponse.Headers[k.ToString()]);
+                        ks.Add(k.ToString(), ResponseHeaderValues[k.ToString()]);
                     }
 
                 }
@@ -244,6 +246,17 @@ namespace Renbera.Agent.Module.IIS_Data
 
         [Newtonsoft.Json.JsonIgnore]
         public HttpResponse HttpResponse
+        {
+            get; set;
+        }
+
+        /// <summary>
+        /// The response's headers, copied by the end handlers on the request's own thread: the drain
+        /// thread serialises the request later, while that thread may still write the live
+        /// collection or the request has completed and released it.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public NameValueCollection ResponseHeaderValues
         {
             get; set;
         }
