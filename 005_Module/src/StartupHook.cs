@@ -42,6 +42,8 @@ internal class StartupHook
                 {
                     checkRequestThread = new Thread(CheckRequestDictionary);
                     checkRequestThread.Priority = ThreadPriority.Highest;
+                    // A foreground thread would keep the app's process alive after it stops.
+                    checkRequestThread.IsBackground = true;
                     checkRequestThread.Start();
                 }
                 InitAPMAgent = false;
