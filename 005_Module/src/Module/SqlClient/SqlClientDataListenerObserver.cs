@@ -43,13 +43,13 @@ namespace Module.SqlClient
                                 DataSource = data.SqlConnection.Datasource,
                                 StartTime = DateTime.UtcNow.Ticks,
                                 Statement = !string.IsNullOrWhiteSpace(data.SqlCommand.CommandText)
-                                    ? data.SqlCommand.CommandText.Replace(Environment.NewLine, "")
+                                    ? data.SqlCommand.CommandText.Replace(Environment.NewLine, " ")
                                     : string.Empty,
                                 Instance = data.SqlConnection.Database,
                                 Type = "sql"
                             };
                             // Outside a tracked request the action is dropped without error.
-                            CurrentRequest?.Actions.Add(action);
+                            CurrentRequest?.AddAction(action);
                         }
                         catch (Exception e)
                         {
@@ -61,9 +61,10 @@ namespace Module.SqlClient
                         var sqlConnection = evt.Value.GetType().GetProperty("Connection")?.GetValue(evt.Value);
                         var value = GetValueAs<object>(sqlConnection);
                         // The close event carries only the connection, so the open action is
-                        // matched by its ClientConnectionId; the first action with that Id gets
-                        // the end time, and if none is found nothing is recorded.
-                        var sqlAction = CurrentRequest?.Actions.FirstOrDefault(e => e.Id == ((dynamic)value).ClientConnectionId.ToString()) as DatabaseAction;
+                        // matched by its ClientConnectionId; the last action with that Id, the
+                        // command just run on it, gets the end time, and if none is found nothing
+                        // is recorded.
+                        var sqlAction = CurrentRequest?.Actions.LastOrDefault(e => e.Id == ((dynamic)value).ClientConnectionId.ToString()) as DatabaseAction;
                         if (sqlAction != null)
                         {
                             sqlAction.EndTime = DateTime.UtcNow.Ticks;

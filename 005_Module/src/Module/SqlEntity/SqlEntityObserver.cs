@@ -10,7 +10,7 @@ namespace Module.SqlEntity
 {
     /// <summary>
     /// Pairs EF Core command start and end events into DatabaseAction entries on the current
-    /// request, keyed by the client connection id.
+    /// request, keyed by EF's CommandId.
     /// </summary>
     internal class SqlEntityObserver : BaseDiagnosticListenerObserver
     {
@@ -26,11 +26,11 @@ namespace Module.SqlEntity
                         
                         var databaseAction = new DatabaseAction()
                         {
-                            Id = sqlclientCommonData.SqlConnection.ClientConnectionId.ToString(),
+                            Id = evt.Value.GetType().GetProperty("CommandId")?.GetValue(evt.Value)?.ToString(),
                             DataSource = sqlclientCommonData.SqlConnection.Datasource,
                             StartTime = DateTime.UtcNow.Ticks,
                             Statement = !string.IsNullOrWhiteSpace(sqlclientCommonData.SqlCommand.CommandText)
-                                                ? sqlclientCommonData.SqlCommand.CommandText.Replace(Environment.NewLine, "")
+                                                ? sqlclientCommonData.SqlCommand.CommandText.Replace(Environment.NewLine, " ")
                                                 : string.Empty,
                             Instance = sqlclientCommonData.SqlConnection.Database,
                             Type = "sql"
@@ -38,30 +38,26 @@ namespace Module.SqlEntity
                         
                         // With no current request the action is built but dropped, so commands
                         // outside a request are never recorded.
-                        CurrentRequest?.Actions.Add(databaseAction);
+                        CurrentRequest?.AddAction(databaseAction);
 
                     }
                     catch (Exception e)
                     {
                         StartupHook.Logger.WriteLine($"Ex {e.Message}");
-                        // Rethrows after logging, so a payload without the expected Command or
-                        // Connection members fails inside the listener callback instead of being
-                        // skipped.
-                        throw;
+                        // Not rethrown: a payload without the expected Command or Connection
+                        // members (a provider other than SQL Server) is skipped, so the failure
+                        // never reaches the application's own command.
                     }
                     break;
                 case "Microsoft.EntityFrameworkCore.Database.Command.CommandExecuted":
 
                     var evtValueType = evt.Value.GetType();
 
-                    // The Connection member is read by reflection and used through dynamic, so its
-                    // runtime type only needs a ClientConnectionId member.
-                    var sqlConnection = GetValueAs<object>(evtValueType.GetProperty("Connection")?.GetValue(evt.Value));
-
-                    // Matching is by connection id alone, so if several commands share one
-                    // connection, the first recorded entry receives the end time every time.
+                    // Matching is by CommandId, so each of several commands on one connection
+                    // gets its own end time.
+                    var commandId = evtValueType.GetProperty("CommandId")?.GetValue(evt.Value)?.ToString();
                     var currentDatabaseAction = CurrentRequest?.Actions
-                        .FirstOrDefault(e => e.Id == ((dynamic)sqlConnection).ClientConnectionId.ToString());
+                        .FirstOrDefault(e => e.Id == commandId);
 
                     var dbAction = currentDatabaseAction as DatabaseAction;
 
