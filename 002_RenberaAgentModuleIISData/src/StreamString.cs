@@ -28,8 +28,14 @@ namespace Renbera.Agent.Module.IIS_Data
             // 258.
             len = this.ioStream.ReadByte() * 256;
             len += this.ioStream.ReadByte();
+            // The peer closed the stream before a length arrived: no more strings.
+            if (len < 0)
+                return null;
             var inBuffer = new byte[len];
-            this.ioStream.Read(inBuffer, 0, len);
+            // A frame may arrive in several pieces: read until all of it is in, or the stream ends.
+            int read = 0, count;
+            while (read < len && (count = this.ioStream.Read(inBuffer, read, len - read)) > 0)
+                read += count;
 
             return this.streamEncoding.GetString(inBuffer);
         }
@@ -38,10 +44,11 @@ namespace Renbera.Agent.Module.IIS_Data
         {
             byte[] outBuffer = this.streamEncoding.GetBytes(outString);
             int len = outBuffer.Length;
-            // The length prefix holds at most 65535, so longer text is cut to that many bytes.
+            // The length prefix holds at most 65535, so longer text is cut to 65534 bytes, a whole
+            // number of UTF-16 code units.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = (int)UInt16.MaxValue - 1;
             }
 
             this.ioStream.WriteByte((byte)(len / 256));
@@ -49,9 +56,8 @@ namespace Renbera.Agent.Module.IIS_Data
             this.ioStream.Write(outBuffer, 0, len);
             this.ioStream.Flush();
 
-            // Returns the full encoded length plus the two prefix bytes, even when the written
-            // text was cut.
-            return outBuffer.Length + 2;
+            // Returns the bytes written: the (cut) length plus the two prefix bytes.
+            return len + 2;
         }
     }
 }

@@ -71,6 +71,28 @@ namespace IIS.Tests
             Assert.Equal("SELECT 1", (string)node.Element("ACTIONS").Element("DATABASE").Element("STATEMENT"));
         }
 
+        /// <summary>A StreamString frame that arrives on a pipe in two pieces is read whole.</summary>
+        [Fact]
+        public void StreamStringReadsAFrameThatArrivesInPieces()
+        {
+            string name = "streamstring_test_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+            using (var server = new NamedPipeServerStream(name, PipeDirection.InOut))
+            using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
+            {
+                var connected = server.WaitForConnectionAsync();
+                client.Connect(5000);
+                connected.Wait();
+                byte[] text = new UnicodeEncoding().GetBytes("orders");
+                client.Write(new byte[] { 0, (byte)text.Length }, 0, 2);
+                client.Write(text, 0, 4);
+                var read = System.Threading.Tasks.Task.Run(() => new StreamString(server).ReadString());
+                System.Threading.Thread.Sleep(200);
+                client.Write(text, 4, text.Length - 4);
+
+                Assert.Equal("orders", read.Result);
+            }
+        }
+
         private static void Write(string text)
         {
             using (var client = new NamedPipeClientStream(".", "aim_iispipe_test_" + System.Diagnostics.Process.GetCurrentProcess().Id, PipeDirection.InOut))

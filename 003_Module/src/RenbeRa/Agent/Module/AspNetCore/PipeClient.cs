@@ -186,16 +186,22 @@ namespace RenbeRa.Agent.Module.AspNetCore
 
             len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
+            // The peer closed the stream before a length arrived: no more strings.
+            if (len < 0)
+                return null;
             var inBuffer = new byte[len];
-            ioStream.Read(inBuffer, 0, len);
+            // A frame may arrive in several pieces: read until all of it is in, or the stream ends.
+            int read = 0, count;
+            while (read < len && (count = ioStream.Read(inBuffer, read, len - read)) > 0)
+                read += count;
 
             return streamEncoding.GetString(inBuffer);
         }
 
         /// <summary>
-        /// Writes a 2-byte big-endian length and the UTF-16 bytes, capped at 65535. The return
-        /// value counts the uncapped length plus 2. Example: "hi" is 4 bytes, written as 00 04 plus
-        /// the bytes, and returns 6.
+        /// Writes a 2-byte big-endian length and the UTF-16 bytes, capped at 65534 (whole code
+        /// units). The return value counts the bytes written plus 2. Example: "hi" is 4 bytes,
+        /// written as 00 04 plus the bytes, and returns 6.
         /// </summary>
         public int WriteString(string outString)
         {
@@ -203,14 +209,14 @@ namespace RenbeRa.Agent.Module.AspNetCore
             int len = outBuffer.Length;
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = (int)UInt16.MaxValue - 1;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));
             ioStream.Write(outBuffer, 0, len);
             ioStream.Flush();
 
-            return outBuffer.Length + 2;
+            return len + 2;
         }
     }
 

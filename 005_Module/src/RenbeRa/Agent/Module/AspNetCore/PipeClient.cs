@@ -344,8 +344,14 @@ namespace RenbeRa.Agent.Module.AspNetCore
             int len = 0;
             len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
+            // The peer closed the stream before a length arrived: no more strings.
+            if (len < 0)
+                return null;
             byte[] inBuffer = new byte[len];
-            ioStream.Read(inBuffer, 0, len);
+            // A frame may arrive in several pieces: read until all of it is in, or the stream ends.
+            int read = 0, count;
+            while (read < len && (count = ioStream.Read(inBuffer, read, len - read)) > 0)
+                read += count;
 
             return streamEncoding.GetString(inBuffer);
         }
@@ -355,17 +361,17 @@ namespace RenbeRa.Agent.Module.AspNetCore
             byte[] outBuffer = streamEncoding.GetBytes(outString);
             int len = outBuffer.Length;
             // The two-byte prefix cannot express more than 65535, so longer encodings are cut to
-            // that many bytes.
+            // 65534 bytes, a whole number of UTF-16 code units.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = (int)UInt16.MaxValue - 1;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));
             ioStream.Write(outBuffer, 0, len);
             ioStream.Flush();
 
-            return outBuffer.Length + 2;
+            return len + 2;
         }
     }
 }
