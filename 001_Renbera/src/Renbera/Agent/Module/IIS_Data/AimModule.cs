@@ -294,8 +294,8 @@ namespace Renbera.Agent.Module.IIS_Data
         }
 
         /// <summary>
-        /// Runs on an unhandled error. If the request already has an entry in Items["Current"],
-        /// that same object is queued a second time, so the drain thread can see it twice.
+        /// Runs on an unhandled error. A request that already has an entry in Items["Current"] was
+        /// queued at begin-request, so only an entry built here is queued.
         /// </summary>
         protected void Application_Error(Object sender, EventArgs e)
         {
@@ -322,16 +322,15 @@ namespace Renbera.Agent.Module.IIS_Data
 
 
                         string requestEnc = ReadRequestBody(request);
-                        // When there is no body, the raw query string is used, followed by the
-                        // decoded query collection joined with "&". For "?a=1" that gives
-                        // "?a=1&a=1".
+                        // When there is no body, the raw query string is used, or else the decoded
+                        // query collection joined with "&". For "?a=1" that gives "?a=1".
                         if (string.IsNullOrEmpty(requestEnc))
                         {
                             if (string.IsNullOrEmpty(request.Url.Query) == false)
                                 requestEnc = request.Url.Query;
 
                             string paramBody = request.QueryString.ToString();
-                            if (string.IsNullOrEmpty(paramBody) == false)
+                            if (string.IsNullOrEmpty(paramBody) == false && string.IsNullOrEmpty(requestEnc))
                                 requestEnc = requestEnc + (string.IsNullOrEmpty(requestEnc) ? "" : "&") + paramBody;
 
 
@@ -342,6 +341,7 @@ namespace Renbera.Agent.Module.IIS_Data
                    
 
                         IISRequestData context = (IISRequestData)httpApplication.Context?.Items["Current"];
+                        bool queued = context != null;
                         if (context == null)
                         {
                             context = new IISRequestData
@@ -371,10 +371,11 @@ namespace Renbera.Agent.Module.IIS_Data
                         if (lastError != null && context.Exception == null)
                             context.Exception = new ExceptionObject(lastError.Message, lastError.StackTrace);
 
-                        lock (lockrequestsDictionary)
-                        {
-                            requestsQueue.Enqueue(context);
-                        }
+                        if (!queued)
+                            lock (lockrequestsDictionary)
+                            {
+                                requestsQueue.Enqueue(context);
+                            }
 
                     }
 
