@@ -61,6 +61,7 @@ internal class StartupHook
         }
         catch (System.Exception ex)
         {
+            Logger.WriteLine($"Renbera AspNetCore module start failed: {ex.Message}");
             checkRequestThread = null;
         }
         finally

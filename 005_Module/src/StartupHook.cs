@@ -52,6 +52,7 @@ internal class StartupHook
         }
         catch (Exception ex)
         {
+            Logger.WriteLine($"Renbera AspNetCore module start failed: {ex.Message}");
             checkRequestThread = null;
         }
         finally

@@ -48,6 +48,8 @@ namespace SoltaRen
         /// </summary>
         public void WriteLine(string message)
         {
+            if (!_enabled)
+                return;
             try
             {
                 var line = $"[{DateTime.Now:u}] {message}";
