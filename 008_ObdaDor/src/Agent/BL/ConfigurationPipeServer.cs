@@ -54,14 +54,15 @@ namespace ObdaDor.Agent.BL
                 int len = outBuffer.Length;
                 if (len > UInt16.MaxValue)
                 {
-                    len = (int)UInt16.MaxValue;
+                    // 65534: the cut text keeps whole UTF-16 code units.
+                    len = (int)UInt16.MaxValue - 1;
                 }
                 ioStream.WriteByte((byte)(len / 256));
                 ioStream.WriteByte((byte)(len & 255));
                 ioStream.Write(outBuffer, 0, len);
                 ioStream.Flush();
 
-                return outBuffer.Length + 2;
+                return len + 2;
             }
         }
 
