@@ -28,7 +28,7 @@ namespace ObdaDor.Agent.BO
                 try
                 {
                     // OnceAt repeats every 86,400,000 ms; Every with 30 seconds gives 30,000 ms.
-                    if (dailyType == BO.DailySchdule.DailyType.OnceAt)
+                    if (dailyType == DailyType.OnceAt)
                         milisec = 24 * 60 * 60 * 1000;
                     else
                         milisec = everyTimeSeconds * 1000;
