@@ -365,8 +365,8 @@ namespace ObdaDor.Agent.BO
                             foreach (XElement process in lstProcesses)
                             {
                                 DateTime CreationDateSrc;
-                                XAttribute creationElements = process.Attribute("cr");
-                                if (creationElements != null && DateTime.TryParse(creationElements.Value, out CreationDateSrc))
+                                XAttribute creationTime = process.Attribute("cr");
+                                if (creationTime != null && DateTime.TryParse(creationTime.Value, out CreationDateSrc))
                                 {
                                     //If we are currently in day light saving mode
                                     if (sStartDL != DateTime.MinValue && sEndDL != DateTime.MinValue && CreationDateSrc.CompareTo(sStartDL) >= 0 && CreationDateSrc.CompareTo(sEndDL) <= 0)
@@ -403,8 +403,8 @@ namespace ObdaDor.Agent.BO
                             foreach (XElement process in lstProcesses)
                             {
                                 DateTime CreationDateSrc;
-                                XAttribute creationElements = process.Attribute("cr");
-                                if (creationElements != null && DateTime.TryParse(creationElements.Value, out CreationDateSrc))
+                                XAttribute creationTime = process.Attribute("cr");
+                                if (creationTime != null && DateTime.TryParse(creationTime.Value, out CreationDateSrc))
                                 {
                                     process.SetAttributeValue("cr", string.Empty);
                                 }
