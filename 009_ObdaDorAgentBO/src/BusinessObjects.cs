@@ -901,17 +901,17 @@ namespace ObdaDor.Agent.BO
         /// Only this constructor sets the platform to Basic and stores displayName, in the field
         /// and in the DisplayName property that GetXmlAttributes reads.
         /// </summary>
-        public MonServer(int Id, ServerType ServerTypeId, string displayName) : base(Id)
+        public MonServer(int Id, ServerType serverType, string displayName) : base(Id)
         {            
             this.displayName = displayName;
             this.DisplayName = displayName;
-            this.ServerType_Value = ServerTypeId;
+            this.ServerType_Value = serverType;
             this.platformType = Platform.Basic;
         }
 
-        public MonServer(ServerType ServerTypeId)        
+        public MonServer(ServerType serverType)        
         {
-            this.ServerType_Value = ServerTypeId;
+            this.ServerType_Value = serverType;
         }
 
         public MonServer() { }
