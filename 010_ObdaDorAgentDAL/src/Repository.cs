@@ -107,21 +107,20 @@ namespace ObdaDor.Agent.DAL
                     // open the same file. For example "C:\App\Configurator" gives
                     // "C:\App\Agent\data\agent.bs".
                     string sqllitestring = "data source=" + Path.Combine(Regex.Replace(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "configurator", "Agent", RegexOptions.IgnoreCase), "data", "agent.bs");
-                    string stringTemp = sqllitestring;
                     try
                     {
                         // This test open happens only until it first succeeds, because the string
                         // is cached only on success. A failure is rethrown with the path in the
                         // message.
-                        SQLiteConnection con = new SQLiteConnection(stringTemp);
+                        SQLiteConnection con = new SQLiteConnection(sqllitestring);
                         con.Open();
                         CreateBaseSchema(con);
                         con.Close();
-                        _sqlLiteConnectionString = stringTemp;
+                        _sqlLiteConnectionString = sqllitestring;
                     }
                     catch (Exception ex)
                     {
-                        throw new Exception("Cannot create sqlite connection to db file at: " + stringTemp + ", ex: " + ex);
+                        throw new Exception("Cannot create sqlite connection to db file at: " + sqllitestring + ", ex: " + ex);
                     }
                 }
                 return _sqlLiteConnectionString;
