@@ -457,11 +457,11 @@ namespace ObdaDor.Agent.DAL
                                 {
                                     case Platform.Windows:
                                     case Platform.AWS:
-                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.Host.ToString(), s as IServer);
+                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.Host.ToString(), s);
                                         break;
                                     case Platform.MSSQL:
                                     case Platform.Queue:
-                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.DBServer.ToString(), s as IServer);
+                                        serversOut.Add(s.PlatformType.ToString() + s.Id + ServerType.DBServer.ToString(), s);
                                         break;
                                 }
 
@@ -470,19 +470,19 @@ namespace ObdaDor.Agent.DAL
                             // Dictionary.Add throws on a duplicate key. The catch logs it, and the
                             // partly built dictionary is returned without being cached.
                             foreach (HostServer s in _hostServers)
-                                serversOut.Add(s.Id + ServerType.Host.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Host.ToString(), s);
 
                             foreach (DBServer s in _dbServers)
-                                serversOut.Add(s.Id + ServerType.DBServer.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.DBServer.ToString(), s);
 
                             foreach (MonServer s in _networkDevices)
-                                serversOut.Add(s.Id + ServerType.Device.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Device.ToString(), s);
 
                             foreach (MonServer s in _webServers)
-                                serversOut.Add(s.Id + ServerType.Connection.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Connection.ToString(), s);
 
                             foreach (MonServer s in _customQueries)
-                                serversOut.Add(s.Id + ServerType.Query.ToString(), s as IServer);
+                                serversOut.Add(s.Id + ServerType.Query.ToString(), s);
 
                             ObdaDorCache.Instance.Insert(key, serversOut,
                                604800,
