@@ -248,9 +248,6 @@ namespace ObdaDor.Configuration.App
             string res = "";
             try
             {
-                ConnectionOptions connoptions = new ConnectionOptions();
-                connoptions.Impersonation = System.Management.ImpersonationLevel.Impersonate;
-
                 ConfigurationPipeClient conf = new ConfigurationPipeClient();
                 ServerActionResult val = conf.Start(new string[] { "ApiHttpRequest" });
                 if (val != null)
@@ -275,7 +272,6 @@ namespace ObdaDor.Configuration.App
 
                 PingReply reply = pingSender.Send(remoteAddress, 5000);
                 pingSender.Dispose();
-                string status = reply.Status.ToString();
                 if (reply.Status == IPStatus.Success)
                     res = true;
 
