@@ -215,7 +215,7 @@ namespace ObdaDor.Configuration.App
                     hostPageViewPage.Controls.Remove(noHost);
 
                 // Taken before Pages.Clear, which drops the current selection.
-                string cuerSelHost = hostsPageView.SelectedPage !=null ? hostsPageView.SelectedPage.Name : null;
+                string selectedPageName = hostsPageView.SelectedPage !=null ? hostsPageView.SelectedPage.Name : null;
                 hostsPageView.Pages.Clear();
 
                 foreach (HostServer hs in AppManager.Hosts)
@@ -234,7 +234,7 @@ namespace ObdaDor.Configuration.App
                     hostsPageView.Pages.Add(hPage);
                     hPage.Dock = DockStyle.Fill;
                     hp.Dock = DockStyle.Fill;
-                    if (cuerSelHost != null && hPage.Name == cuerSelHost)
+                    if (selectedPageName != null && hPage.Name == selectedPageName)
                         hostsPageView.SelectedPage = hPage;
                 }
             }
@@ -290,9 +290,8 @@ namespace ObdaDor.Configuration.App
         private void UpdateScreen(bool refreshAccountSettings=false)
         {
             
-            foreach (RadPageViewPage page in hostsPageView.Pages)
+            foreach (RadPageViewPage p in hostsPageView.Pages)
             {
-                RadPageViewPage p = page as RadPageViewPage;
                 if (p == null)
                     continue;
 
