@@ -62,7 +62,7 @@ namespace ObdaDor.Configuration.App
         #region Private
 
         private List<DBServer> dbs;
-        private List<WmiResultData> WmiResultcDataList;
+        private List<WmiResultData> wmiResultDataList;
 
         #endregion
 
@@ -151,12 +151,12 @@ namespace ObdaDor.Configuration.App
             OpenDBForm();
         }
 
-        private void dbGridView_CommandCellClick(object sender, EventArgs e)
+        private void dbGridView_CommandCellClick(object sender, GridViewCellEventArgs e)
         {
-            var column = ((GridViewCellEventArgs)e).Column.Name;
+            var column = e.Column.Name;
 
             //Get DB id
-            int dbId = int.Parse(((GridViewCellEventArgs)e).Row.Cells["IDColumn"].Value.ToString());
+            int dbId = int.Parse(e.Row.Cells["IDColumn"].Value.ToString());
 
             if (column == "deleteColumn")
             {
@@ -242,16 +242,16 @@ namespace ObdaDor.Configuration.App
                 if (!string.IsNullOrWhiteSpace(result.Result))
                 {
                     WmiErrorMessage = result.Result;
-                    WmiResultcDataList = null;
+                    wmiResultDataList = null;
                     success = false;
                 }
                 else if (result.DataList != null && result.DataList.Count > 0) 
                 {
                     success = false;
-                    WmiResultcDataList = new List<WmiResultData>();
+                    wmiResultDataList = new List<WmiResultData>();
                     foreach (ResultData data in result.DataList)
                     {
-                        WmiResultcDataList.Add(data as WmiResultData);
+                        wmiResultDataList.Add(data as WmiResultData);
                     }
                 }
                 else
@@ -393,9 +393,9 @@ namespace ObdaDor.Configuration.App
         {
             // The details form is used when the last check returned result data. Otherwise the
             // stored error text is shown.
-            if (WmiResultcDataList != null && WmiResultcDataList.Count > 0)
+            if (wmiResultDataList != null && wmiResultDataList.Count > 0)
             {
-                var form = new WmiErrorsDetailsForm(WmiResultcDataList);
+                var form = new WmiErrorsDetailsForm(wmiResultDataList);
                 form.ShowDialog();
             }
             else
