@@ -78,7 +78,7 @@ namespace ObdaDor.Configuration.App
             return null;
         }
 
-        private static void CheckUserName(string userdomain, out string username, out string domain)
+        private static void SplitUserName(string userdomain, out string username, out string domain)
         {
             username = string.Empty;
             domain = string.Empty;
@@ -105,7 +105,7 @@ namespace ObdaDor.Configuration.App
                     string domain = string.Empty;
                     string username = userdomain;
                     if (!string.IsNullOrEmpty(password))
-                        CheckUserName(userdomain, out username, out domain);
+                        SplitUserName(userdomain, out username, out domain);
 
                     bool validated = true;
                     if (!string.IsNullOrEmpty(domain))
