@@ -115,7 +115,7 @@ namespace Renbera.Agent.Instrumentation
                 if (parent == null) return null;
                 var start = new Dictionary<string, object>
                 {
-                    { "kind", "Http" }, { "id", Guid.NewGuid().ToString("N") }, { "parentId", parent.SegmentId },
+                    { "kind", InstrumentationHost.KindHttp }, { "id", Guid.NewGuid().ToString("N") }, { "parentId", parent.SegmentId },
                     { "startTicks", DateTime.UtcNow.Ticks }, { "url", request.RequestUri != null ? request.RequestUri.ToString() : string.Empty }, { "method", request.Method ?? string.Empty },
                 };
                 object handle = InstrumentationHost.Begin(parent.Request, start);

@@ -435,7 +435,7 @@ namespace Renbera.Agent.Instrumentation
                 Type declaringType = __originalMethod.DeclaringType;
                 Dictionary<string, object> info = new Dictionary<string, object>
                 {
-                    { "kind", "Method" },
+                    { "kind", InstrumentationHost.KindMethod },
                     { "id", segmentId },
                     { "parentId", parent.SegmentId },
                     { "startTicks", start },

@@ -107,7 +107,7 @@ namespace Renbera.Agent.Instrumentation
             var id = Guid.NewGuid().ToString("N");
             var meta = new System.Collections.Generic.Dictionary<string, object>
             {
-                ["kind"] = "Method", ["id"] = id, ["parentId"] = parent.SegmentId,
+                ["kind"] = InstrumentationHost.KindMethod, ["id"] = id, ["parentId"] = parent.SegmentId,
                 ["startTicks"] = DateTime.UtcNow.Ticks, ["method"] = "WCF " + operation
             };
             if (body != null) meta["requestBody"] = body;
