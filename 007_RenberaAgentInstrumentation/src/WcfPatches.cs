@@ -112,15 +112,15 @@ namespace Renbera.Agent.Instrumentation
             };
             if (body != null) meta["requestBody"] = body;
 
-            var state = InstrumentationHost.Begin(request, meta);
+            var handle = InstrumentationHost.Begin(request, meta);
             // If the host declines to begin the segment, nothing is counted or pushed, and
             // BeginFinalizer sees null and does nothing.
-            if (state == null) return null;
+            if (handle == null) return null;
             parent.AddChild();
             // The new node becomes ambient so that nested segments traced during the operation get
             // this id as their parentId.
             TraceContext.Current = new TraceNode(request, id, parent);
-            return new WcfCall { Request = request, Handle = state, Previous = node, OperationContext = operationContext, Synchronous = synchronous };
+            return new WcfCall { Request = request, Handle = handle, Previous = node, OperationContext = operationContext, Synchronous = synchronous };
         }
 
         // Restores the previous node and completes the operation, or leaves a successful
