@@ -582,10 +582,9 @@ namespace Renbera.Agent.Module.IIS_Data
                             {
                                 if (requestDatas.Count > 0)
                                 {
-                                    var successs = PipeClient.SendRequest(new IISRequestDataList { List = requestDatas });
                                     // A failed send leaves the do-while and ends this run of the
                                     // loop. The dequeued batch is lost, not put back.
-                                    if (!successs)
+                                    if (!PipeClient.SendRequest(new IISRequestDataList { List = requestDatas }))
                                     {
                                         pipeClient = null;
                                         break;
@@ -729,8 +728,7 @@ namespace Renbera.Agent.Module.IIS_Data
                         using (var reader = new StreamReader(request.InputStream, System.Text.Encoding.UTF8, 
                             detectEncodingFromByteOrderMarks: true, bufferSize: 4096, leaveOpen: true))
                         {
-                            string body = reader.ReadToEnd();
-                            return body;
+                            return reader.ReadToEnd();
                         }
                     }
                     finally
@@ -787,8 +785,7 @@ namespace Renbera.Agent.Module.IIS_Data
                 inputStream.Position = 0;
                 using (var reader = new StreamReader(inputStream, System.Text.Encoding.UTF8, false, 4096, leaveOpen: true))
                 {
-                    string body = reader.ReadToEnd();
-                    return body;
+                    return reader.ReadToEnd();
                 }
             }
             catch (Exception ex)

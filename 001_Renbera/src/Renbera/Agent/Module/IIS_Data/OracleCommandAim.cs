@@ -11,8 +11,7 @@ namespace Renbera.Agent.Module.IIS_Data
         /// </summary>
         public DbDataReader NewExecuterReader()
         {
-            DbDataReader ok = null;
-            return ok;
+            return null;
         }
 
 
