@@ -48,7 +48,7 @@ namespace Renbera.Agent.Module.IIS_Data
             // number of UTF-16 code units.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue - 1;
+                len = UInt16.MaxValue - 1;
             }
 
             this.ioStream.WriteByte((byte)(len / 256));
