@@ -33,16 +33,16 @@ namespace Renbera.Agent.Module.IIS_Data
         {
             get
             {
-                Dictionary<string, string> ks = new Dictionary<string, string>();
+                Dictionary<string, string> headers = new Dictionary<string, string>();
                 if (HttpRequest != null)
                 {
                     foreach (var k in HttpRequest.Headers.Keys)
                     {
-                        ks.Add(k.ToString(), HttpRequest.Headers[k.ToString()]);
+                        headers.Add(k.ToString(), HttpRequest.Headers[k.ToString()]);
                     }
                 }
 
-                return ks;
+                return headers;
 
             }
 
@@ -54,16 +54,16 @@ namespace Renbera.Agent.Module.IIS_Data
         {
             get
             {
-                Dictionary<string, string> ks = new Dictionary<string, string>();
+                Dictionary<string, string> headers = new Dictionary<string, string>();
                 if (ResponseHeaderValues != null)
                 {
                     foreach (var k in ResponseHeaderValues.Keys)
                     {
-                        ks.Add(k.ToString(), ResponseHeaderValues[k.ToString()]);
+                        headers.Add(k.ToString(), ResponseHeaderValues[k.ToString()]);
                     }
 
                 }
-                return ks;
+                return headers;
 
             }
         }
