@@ -31,8 +31,7 @@ namespace Renbera.Agent.Module.IIS_Request
         public IData Run(IServer server, DateTime currentRunTime, Dictionary<string, string> options, int? cycleMilliSec)
         {
             
-            XDocument xmlDoc = new XDocument();
-            // The out parameter replaces this document, so the one built here is discarded.
+            XDocument xmlDoc;
             var recordExist = GetRequestInfo(out xmlDoc, server);
                         
             XMLData xmlData = new XMLData(xmlDoc);
@@ -62,7 +61,7 @@ namespace Renbera.Agent.Module.IIS_Request
                         // repeats the DNS query; an empty string is stored when no IPv4 address is
                         // found or the lookup throws.
                         req.ServerIp= GetLocalIPAddress();
-                        report.Add(new XElement(req.CreateXMLNode()));                        
+                        report.Add(req.CreateXMLNode());                        
                     }
                 }
             }
