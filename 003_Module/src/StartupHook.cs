@@ -78,7 +78,7 @@ internal class StartupHook
     {
         try
         {
-            var ss = JsonSerializer.Serialize(requestData, typeof(IISRequestData), new JsonSerializerOptions()
+            var json = JsonSerializer.Serialize(requestData, typeof(IISRequestData), new JsonSerializerOptions()
             {
                 Converters = {
                                 new StaticTypeMapConverter<IScopedAction, DatabaseAction>(),
@@ -110,7 +110,7 @@ internal class StartupHook
             // A synthetic finished request, one minute long, queued first so the first pass always
             // has something to send.
             DateTime start = DateTime.UtcNow.AddMinutes(-1);
-            IISRequestData r = new IISRequestData()
+            IISRequestData testRequest = new IISRequestData()
             {
                 Body = "RenbeRa Test",
                 RequestHeaders = new Dictionary<string, string>() { ["RenbeRa"] = "RenbeRa Test" },
@@ -130,14 +130,14 @@ internal class StartupHook
                 StatusCode = 200
             };
 
-            r.End = true;
+            testRequest.End = true;
 
-            BaseDiagnosticListenerObserver.RequestDatas.Enqueue(r);
+            BaseDiagnosticListenerObserver.RequestDatas.Enqueue(testRequest);
             // Sample quota: this many finished requests are sent whatever their duration or
             // status. It is 5 at start, then refilled to 3 once 5 minutes have passed.
-            var requestDatasTemp = 5;
+            var sampleQuota = 5;
 
-            DateTime resetRequestDatasCheck = DateTime.UtcNow.AddMinutes(5);
+            DateTime quotaRefillTime = DateTime.UtcNow.AddMinutes(5);
             do
             {
                 // Envia os pedidos ao final de 3s
@@ -145,13 +145,12 @@ internal class StartupHook
                 {
                     // Requests that start more than 3 seconds after this pass began end the drain,
                     // so a busy queue cannot keep the pass running forever.
-                    DateTime stopSendSeconds = DateTime.UtcNow.AddSeconds(3);
+                    DateTime drainCutoff = DateTime.UtcNow.AddSeconds(3);
                     requestData = new List<IISRequestData>();
                     IISRequestData currentRequest = null;
-                    string log = String.Empty;
-                    bool sendWhile = true;
+                    bool draining = true;
                     List<IISRequestData> newRequests = new List<IISRequestData>();
-                    while (sendWhile && BaseDiagnosticListenerObserver.RequestDatas != null && BaseDiagnosticListenerObserver.RequestDatas.Count > 0)
+                    while (draining && BaseDiagnosticListenerObserver.RequestDatas != null && BaseDiagnosticListenerObserver.RequestDatas.Count > 0)
                     {
                         try
                         {
@@ -163,9 +162,9 @@ internal class StartupHook
                         }
                         if (currentRequest != null)
                         {
-                            if (currentRequest.StartTime > stopSendSeconds)
+                            if (currentRequest.StartTime > drainCutoff)
                             {
-                                sendWhile = false;
+                                draining = false;
                                 // The request that stops the drain is requeued for the next pass
                                 // rather than lost.
                                 newRequests.Add(currentRequest);
@@ -174,18 +173,18 @@ internal class StartupHook
 
                             // The refill is only checked when a request is dequeued, so an idle
                             // period refills it on the next request.
-                            if (DateTime.UtcNow > resetRequestDatasCheck)
+                            if (DateTime.UtcNow > quotaRefillTime)
                             {
-                                resetRequestDatasCheck = DateTime.UtcNow.AddMinutes(5);
-                                requestDatasTemp = 3;
+                                quotaRefillTime = DateTime.UtcNow.AddMinutes(5);
+                                sampleQuota = 3;
                             }
 
                             #region check if Title
                             // While the quota lasts, finished requests go out as samples and skip
                             // the slow/failed checks below.
-                            if (requestDatasTemp > 0 && currentRequest.End)
+                            if (sampleQuota > 0 && currentRequest.End)
                             {
-                                requestDatasTemp--;
+                                sampleQuota--;
                                 requestData.Add(currentRequest);
                             }
                             else
