@@ -72,7 +72,7 @@ internal class StartupHook
     private static void CheckRequestDictionary()
     {
         restart:
-        List<IISRequestData> iISRequestDatas = new List<IISRequestData>();
+        List<IISRequestData> requestData = new List<IISRequestData>();
         // SendRequest switches this same thread to en-US on its first call, so this culture holds
         // only until then.
         System.Globalization.CultureInfo info = System.Globalization.CultureInfo.CreateSpecificCulture("pt-PT");
@@ -80,7 +80,7 @@ internal class StartupHook
 
         try
         {
-            var now = DateTime.UtcNow.AddMinutes(-1);
+            var start = DateTime.UtcNow.AddMinutes(-1);
             // This seeded record has End set and status 200, so the sample allowance takes it and
             // it goes out on the first pass, exercising the pipe at startup.
             var diagnostic = new IISRequestData
@@ -88,8 +88,8 @@ internal class StartupHook
                 Body = "RenbeRa Test",
                 RequestHeaders = new Dictionary<string, string> { ["RenbeRa"] = "RenbeRa Test" },
                 UniqueId = "99999",
-                StartTime = now,
-                StartTimeString = now.ToString("yyyy-MM-dd HH:mm:ss"),
+                StartTime = start,
+                StartTimeString = start.ToString("yyyy-MM-dd HH:mm:ss"),
                 ClientIp = "1.0.0.0",
                 Url = "/RenbeRa/Test",
                 Port = "443",
@@ -107,8 +107,8 @@ internal class StartupHook
 
             // The first 5 finished requests are sent as samples whatever their speed; after that
             // the allowance refills to 3 every 5 minutes.
-            int quantityToShowRunningRequests = 5;
-            DateTime nextTimeToShowRunningRequest = DateTime.UtcNow.AddMinutes(5);
+            int sampleQuota = 5;
+            DateTime quotaRefillTime = DateTime.UtcNow.AddMinutes(5);
 
             do
             {
@@ -116,16 +116,15 @@ internal class StartupHook
                 {
                     // Draining stops at the first request that started more than 3 seconds after
                     // this pass began. That request is put back so it waits for a later pass.
-                    DateTime nextTimeToClearOldRequests = DateTime.UtcNow.AddSeconds(3);
-                    iISRequestDatas = new List<IISRequestData>();
+                    DateTime drainCutoff = DateTime.UtcNow.AddSeconds(3);
+                    requestData = new List<IISRequestData>();
                     IISRequestData currentRequest = null;
-                    string orderByTest = string.Empty;
-                    bool findNextClear = true;
+                    bool draining = true;
                     var requestsReadd = new List<IISRequestData>();
 
                     // The Count check and the Dequeue are separate calls; a failed Dequeue yields
                     // null and that iteration is skipped.
-                    while (findNextClear && BaseDiagnosticListenerObserver.RequestDatas != null && BaseDiagnosticListenerObserver.RequestDatas.Count > 0)
+                    while (draining && BaseDiagnosticListenerObserver.RequestDatas != null && BaseDiagnosticListenerObserver.RequestDatas.Count > 0)
                     {
                         try
                         {
@@ -138,25 +137,25 @@ internal class StartupHook
 
                         if (currentRequest != null)
                         {
-                            if (currentRequest.StartTime > nextTimeToClearOldRequests)
+                            if (currentRequest.StartTime > drainCutoff)
                             {
-                                findNextClear = false;
+                                draining = false;
                                 requestsReadd.Add(currentRequest);
                                 break;
                             }
 
-                            if (DateTime.UtcNow > nextTimeToShowRunningRequest)
+                            if (DateTime.UtcNow > quotaRefillTime)
                             {
-                                nextTimeToShowRunningRequest = DateTime.UtcNow.AddMinutes(5);
-                                quantityToShowRunningRequests = 3;
+                                quotaRefillTime = DateTime.UtcNow.AddMinutes(5);
+                                sampleQuota = 3;
                             }
 
                             // A sampled request skips the selection and cleanup below, so it is
                             // neither re-queued nor removed from FinishedRequestDatas.
-                            if (quantityToShowRunningRequests > 0 && currentRequest.End)
+                            if (sampleQuota > 0 && currentRequest.End)
                             {
-                                quantityToShowRunningRequests--;
-                                iISRequestDatas.Add(currentRequest);
+                                sampleQuota--;
+                                requestData.Add(currentRequest);
                                 continue;
                             }
 
@@ -170,7 +169,7 @@ internal class StartupHook
                                 // 720 it becomes Long Request.
                                 if (currentRequest.StatusCode == 0) currentRequest.Status = "Running";
                                 if (currentRequest.Duration >= 720 && currentRequest.StatusCode == 0) currentRequest.Status = "Long Request";
-                                iISRequestDatas.Add(currentRequest);
+                                requestData.Add(currentRequest);
                             }
 
                             // An unfinished request with Duration up to 720 goes back on the
@@ -194,10 +193,10 @@ internal class StartupHook
                     foreach (var dRequest in requestsReadd)
                         BaseDiagnosticListenerObserver.RequestDatas.Enqueue(dRequest);
 
-                    if (iISRequestDatas != null && iISRequestDatas.Count > 0)
+                    if (requestData != null && requestData.Count > 0)
                     {
                         // A failed send ends the loop; this batch is not re-queued.
-                        if (!RenbeRa.Agent.Module.AspNetCore.PipeClient.SendRequest(new IISRequestDataList { List = iISRequestDatas }))
+                        if (!RenbeRa.Agent.Module.AspNetCore.PipeClient.SendRequest(new IISRequestDataList { List = requestData }))
                         {
                             break;
                         }
