@@ -17,10 +17,10 @@ namespace RenbeRa.Agent.Module.AspNetCore
     /// </summary>
     public class PipeClient
     {
-        static List<string> site = new List<string>();
+        static List<string> loggedSites = new List<string>();
         private NamedPipeStream pipeClient;
         private StreamString writer;
-        static bool ISpipeError = false;
+        static bool writeErrorLogged = false;
         internal static readonly string PipeName = @"\\.\pipe\aim_iispipe_v2";
         /// <summary>
         /// Set on the first failed connect and cleared by the next successful send. The sender loop
@@ -61,7 +61,7 @@ namespace RenbeRa.Agent.Module.AspNetCore
                             {
                                 try
                                 {
-                                    var ss = JsonSerializer.Serialize(request, new JsonSerializerOptions()
+                                    var json = JsonSerializer.Serialize(request, new JsonSerializerOptions()
                                     {
                                         Converters = {
                                             new StaticTypeMapConverter<IScopedAction, DatabaseAction>(),
@@ -72,24 +72,24 @@ namespace RenbeRa.Agent.Module.AspNetCore
 
                                     using (MemoryStream ms = new MemoryStream())
                                     {
-                                        byte[] bytes = Encoding.UTF8.GetBytes(ss);
+                                        byte[] bytes = Encoding.UTF8.GetBytes(json);
                                         pipeClient.Write(bytes, 0, bytes.Length);
                                     }
                                     if (lastTimeFailedToConnect.HasValue) StartupHook.Logger.WriteLine($"Renbera module success send data to client");
                                     // Each site name is logged once per process, taken from the
                                     // first request in the batch. The caller only sends non-empty
                                     // lists.
-                                    if (!site.Contains(request.List[0].WebSiteName))
+                                    if (!loggedSites.Contains(request.List[0].WebSiteName))
                                     {
                                         StartupHook.Logger.WriteLine($"RenbeRa Module iis {System.Reflection.Assembly.GetExecutingAssembly().GetName().Version} - " + request.List[0].WebSiteName + "_ content -" + request.List.Count + " requests");
 
-                                        site.Add(request.List[0].WebSiteName);
+                                        loggedSites.Add(request.List[0].WebSiteName);
                                     }
                                     lastTimeFailedToConnect = null;
 
-                                    // ISpipeError limits the write-error message to one until a
+                                    // writeErrorLogged limits the write-error message to one until a
                                     // send succeeds again.
-                                    ISpipeError = false;
+                                    writeErrorLogged = false;
                                 }
                                 catch (Exception ex)
                                 {
@@ -99,9 +99,9 @@ namespace RenbeRa.Agent.Module.AspNetCore
                                         pipeClient.Close();
                                         pipeClient.Dispose();
                                     }
-                                    if (!ISpipeError) StartupHook.Logger.WriteLine($"Error on server communication.\r\nDetails:\r\n{ex.Message}");
+                                    if (!writeErrorLogged) StartupHook.Logger.WriteLine($"Error on server communication.\r\nDetails:\r\n{ex.Message}");
 
-                                    ISpipeError = true;
+                                    writeErrorLogged = true;
                                 }
                             }
                         }

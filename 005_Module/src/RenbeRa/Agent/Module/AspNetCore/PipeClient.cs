@@ -7,7 +7,6 @@ using System.Threading;
 using System.Security.Principal;
 using System.Diagnostics;
 using Module.DiagnosticListeners;
-using RenbeRa.Agent.Module.AspNetCore;
 
 namespace RenbeRa.Agent.Module.AspNetCore
 {
@@ -21,7 +20,7 @@ namespace RenbeRa.Agent.Module.AspNetCore
         /// </summary>
         internal static readonly string PipeName = "\\\\.\\pipe\\aim_iispipe_v2";
 
-        static List<string> site = new List<string>();
+        static List<string> loggedSites = new List<string>();
 
         public PipeClient(string pipeName) : this(pipeName, 1000) { }
 
@@ -37,7 +36,7 @@ namespace RenbeRa.Agent.Module.AspNetCore
         /// <summary>
         /// This keeps repeated write errors to one log line until the next successful send.
         /// </summary>
-        static bool ISpipeError = false;
+        static bool writeErrorLogged = false;
 
         /// <summary>
         /// Returns false when the pipe cannot be opened, the write fails, or the first recorded
@@ -78,15 +77,15 @@ namespace RenbeRa.Agent.Module.AspNetCore
                                     // The caller sends only non-empty lists, so List[0] exists.
                                     // The version is logged once per website name, taken from the
                                     // first request of a batch.
-                                    if (!site.Contains(request.List[0].WebSiteName))
+                                    if (!loggedSites.Contains(request.List[0].WebSiteName))
                                     {
                                         StartupHook.Logger.WriteLine($"RenbeRa Module iis {System.Reflection.Assembly.GetExecutingAssembly().GetName().Version}" + " - " + request.List[0].WebSiteName);
-                                        site.Add(request.List[0].WebSiteName);
+                                        loggedSites.Add(request.List[0].WebSiteName);
 
                                     }
 
-                                    lastTimeFailedToConnect = null; ;
-                                    ISpipeError = false;
+                                    lastTimeFailedToConnect = null;
+                                    writeErrorLogged = false;
                                 }
                                 catch (Exception e)
                                 {
@@ -100,9 +99,9 @@ namespace RenbeRa.Agent.Module.AspNetCore
                                         client.Dispose();
                                     }
 
-                                    if (!ISpipeError)
-                                        StartupHook.Logger.WriteLine($"{"Error on server communication."}\r\nDetails:\r\n{e.Message}");
-                                    ISpipeError = true;
+                                    if (!writeErrorLogged)
+                                        StartupHook.Logger.WriteLine($"Error on server communication.\r\nDetails:\r\n{e.Message}");
+                                    writeErrorLogged = true;
                                 }
 
                             }
@@ -121,7 +120,7 @@ namespace RenbeRa.Agent.Module.AspNetCore
                 // original time.
                 if (lastTimeFailedToConnect == null)
                 {
-                    StartupHook.Logger.WriteLine($"{"SendRequest error"}\r\nDetails:\r\n{ex.Message}");
+                    StartupHook.Logger.WriteLine($"SendRequest error\r\nDetails:\r\n{ex.Message}");
                     lastTimeFailedToConnect = DateTime.Now;
                 }
                 result = false;
