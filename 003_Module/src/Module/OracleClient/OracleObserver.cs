@@ -1,5 +1,4 @@
 using Module.DiagnosticListeners;
-using Module.OracleClient;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

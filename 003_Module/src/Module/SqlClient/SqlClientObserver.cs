@@ -67,10 +67,10 @@ namespace Module.SqlClient
                 DatabaseAction action = new DatabaseAction()
                 {
                     Id = operationId?.ToString() ?? Guid.NewGuid().ToString(),
-                    DataSource = (string) (connection?.DataSource?.ToString() ?? string.Empty),
+                    DataSource = connection?.DataSource?.ToString() ?? string.Empty,
                     StartTime = DateTime.UtcNow.Ticks,
                     Statement = commandText.Replace(Environment.NewLine, " "),
-                    Instance = (string) (connection?.Database?.ToString() ?? string.Empty),
+                    Instance = connection?.Database?.ToString() ?? string.Empty,
                     Type = "sql",
                     DbProvider = "MSSQL",
                     CommandType = commandType

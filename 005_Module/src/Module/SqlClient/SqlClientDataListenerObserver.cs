@@ -99,7 +99,7 @@ namespace Module.SqlClient
             dynamic sqlCommand = GetValueAs<object>(type.GetProperty("Command")?.GetValue(data));
             dynamic sqlConnection = sqlCommand.Connection;
             StartupHook.Logger.WriteLine("Sql Query: " + sqlCommand.CommandText);
-            var sqlClientDiagnosticEventData = new SqlClientDiagnosticEventData
+            return new SqlClientDiagnosticEventData
             {
                 SqlCommand = new SqlCommand
                 {
@@ -116,7 +116,6 @@ namespace Module.SqlClient
                 Operation = type.GetProperty("Operation")?.GetValue(data).ToString(),
                 Exception = type.GetProperty("Exception")?.GetValue(data) as Exception
             };
-            return sqlClientDiagnosticEventData;
         };
 
         /// <summary>

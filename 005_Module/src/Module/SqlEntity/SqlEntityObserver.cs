@@ -95,7 +95,7 @@ namespace Module.SqlEntity
                     StartupHook.Logger.WriteLine("Sql Query: " + ((dynamic)command).CommandText);
 
                     
-                    var sqlEventData = new SqlClientDiagnosticEventData
+                    return new SqlClientDiagnosticEventData
                     {
                         SqlCommand = new SqlCommand()
                         {
@@ -114,7 +114,6 @@ namespace Module.SqlEntity
                     };
                     
                     
-                    return sqlEventData;
                 };
             }
         }
