@@ -47,7 +47,7 @@ namespace ObdaDor.Agent.BL
             while (isRunning)
             {
                 // a new service client for each loop interation
-                MessagingServiceClient webController = new MessagingServiceClient();
+                MessagingServiceClient messagingClient = new MessagingServiceClient();
                 MessageQueueObject[] messages = null;
 
                 try
@@ -56,8 +56,8 @@ namespace ObdaDor.Agent.BL
                      if (AgentBussiensLogic.CheckPublicKey(out key) && !String.IsNullOrWhiteSpace(cunique))
                     {
                         ServerModulesManage.Instance.CreateSendBackUpThread(true);
-                        messages = webController.GetMessages(cunique, key.ToString(), AgentBussiensLogic.CompanyIdentifier);
-                        webController = null;
+                        messages = messagingClient.GetMessages(cunique, key.ToString(), AgentBussiensLogic.CompanyIdentifier);
+                        messagingClient = null;
                         if (messages != null && messages.Length > 0)
                         {
                             foreach (MessageQueueObject mqo in messages)
@@ -73,7 +73,7 @@ namespace ObdaDor.Agent.BL
                 }
                 catch (Exception ex)
                 {
-                    webController = null;
+                    messagingClient = null;
                     Logger.WriteError("MessagePollingBusinessLogic", 0, "Exception in MessagePollingBusinessLogic polling loop", ex);
                 }
                 finally
@@ -127,10 +127,10 @@ namespace ObdaDor.Agent.BL
                    "List ServerId: " + x.Key);
                 // This lookup runs before the action check, so an unknown ServerID throws
                 // KeyNotFoundException, which is logged below.
-                IServer nanny = Servers[mqo.ServerID];
+                IServer server = Servers[mqo.ServerID];
 
                 if (actionRequest != null)
-                    actionRequest.Execute(mqo.MessageProperties, nanny, cunique);
+                    actionRequest.Execute(mqo.MessageProperties, server, cunique);
                 else
                 {
                     Logger.WriteError("MessagePollingBusinessLogic", 0,
