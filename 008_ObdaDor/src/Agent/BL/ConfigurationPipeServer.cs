@@ -55,7 +55,7 @@ namespace ObdaDor.Agent.BL
                 if (len > UInt16.MaxValue)
                 {
                     // 65534: the cut text keeps whole UTF-16 code units.
-                    len = (int)UInt16.MaxValue - 1;
+                    len = UInt16.MaxValue - 1;
                 }
                 ioStream.WriteByte((byte)(len / 256));
                 ioStream.WriteByte((byte)(len & 255));
@@ -199,8 +199,8 @@ namespace ObdaDor.Agent.BL
                     // string that the client anticipates.
 
                     ss.WriteString("I am the one true server!");
-                    string data1 = ss.ReadString();
-                    string[] words = data1.Split('|');
+                    string request = ss.ReadString();
+                    string[] words = request.Split('|');
                     switch (words[0])
                     {
                         case "WMI":
@@ -243,8 +243,7 @@ namespace ObdaDor.Agent.BL
                                     {
                                         if (reader.Read())
                                         {
-                                            var isAdmin = DAL.DataRecordHelper.GetInt32(reader, "admin");
-                                            hasAdmin = isAdmin == 1;
+                                            hasAdmin = DAL.DataRecordHelper.GetInt32(reader, "admin") == 1;
                                         }
                                     }
                                     conn.Close();
