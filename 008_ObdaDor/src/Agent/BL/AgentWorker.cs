@@ -33,24 +33,23 @@ namespace ObdaDor.Agent.BL
                 {
                     Logger.WriteInfo("Main", 0, "Worker up ConnectionStrings get path" + System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));
 
-                    var libDirectory = "data source=" + System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\data\\agent.bs";
-                    Logger.WriteInfo("Main", 0, "Worker up libDirectory-" + libDirectory);
+                    var agentDbConnectionString = "data source=" + System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\data\\agent.bs";
+                    Logger.WriteInfo("Main", 0, "Worker up libDirectory-" + agentDbConnectionString);
 
-                    System.Configuration.ConnectionStringSettings connectionString = new System.Configuration.ConnectionStringSettings("agent_db", libDirectory);
                     Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                    var connectionStringsSection = configuration.ConnectionStrings.ConnectionStrings["agent_db"];
-                    if (connectionStringsSection == null)
+                    var agentDbSetting = configuration.ConnectionStrings.ConnectionStrings["agent_db"];
+                    if (agentDbSetting == null)
                     {
                         configuration.ConnectionStrings.ConnectionStrings.Add(
                             new System.Configuration.ConnectionStringSettings()
                             {
                                 Name = "agent_db",
-                                ConnectionString = libDirectory
+                                ConnectionString = agentDbConnectionString
                             });
                     }
                     else
                     {
-                        connectionStringsSection.ConnectionString = libDirectory;
+                        agentDbSetting.ConnectionString = agentDbConnectionString;
                     }
                     configuration.Save(ConfigurationSaveMode.Modified);
                 }
@@ -65,11 +64,11 @@ namespace ObdaDor.Agent.BL
 
                 // Delete Backup Files
                 AgentBussiensLogic.DeleteAllBackUpfiles();
-                var specificValue = args[0];
-                Logger.WriteInfo("Main", 0, "specificValue-" + specificValue);
+                var cunique = args[0];
+                Logger.WriteInfo("Main", 0, "specificValue-" + cunique);
 
-                StartAgentMainThread(specificValue);
-                StartMessagePollingThread(specificValue);
+                StartAgentMainThread(cunique);
+                StartMessagePollingThread(cunique);
             }
             catch (Exception ex)
             {
