@@ -103,14 +103,14 @@ namespace ObdaDor.Agent.BL
         }
 
 
-        private static void waitForMessage(String handle)
+        private static void waitForMessage(String pipeName)
         {
             Logger.WriteInfo("Renbera.Agent.Worker pipeClient", 0, "Start Renbera.Agent.Worker pipeClient");
-            NamedPipeServerStream pipeServer = new NamedPipeServerStream(handle, PipeDirection.InOut, 4);
+            NamedPipeServerStream pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 4);
 
-            StreamReader _sr = new StreamReader(pipeServer);
-            StreamWriter _sw = new StreamWriter(pipeServer);
-            string temp;
+            StreamReader reader = new StreamReader(pipeServer);
+            StreamWriter writer = new StreamWriter(pipeServer);
+            string request;
 
             while (true)
             {
@@ -118,9 +118,9 @@ namespace ObdaDor.Agent.BL
                 try
                 {
                     //Read the request from the client.
-                    temp = _sr.ReadLine();
-                    _sw.WriteLine(AgentBussiensLogic.lastSendData.Ticks.ToString());
-                    _sw.Flush();
+                    request = reader.ReadLine();
+                    writer.WriteLine(AgentBussiensLogic.lastSendData.Ticks.ToString());
+                    writer.Flush();
                     // Wait for the client to read.
                     if (Environment.OSVersion.Platform == PlatformID.Win32NT) pipeServer.WaitForPipeDrain();
 
