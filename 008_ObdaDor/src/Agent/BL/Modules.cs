@@ -29,17 +29,17 @@ namespace ObdaDor.Agent.BL
             pathDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), MODULES_DIRECTORY);
         }
 
-        internal ModuleInfo GetModule(string moduleName, IServer Server)
+        internal ModuleInfo GetModule(string moduleName, IServer server)
         {
-            return GetModule(moduleName, false, Server);
+            return GetModule(moduleName, false, server);
         }
 
         internal ModuleInfo GetModule(string moduleName, bool reload, IServer server)
         {
             Object o;
-            string type = server.PlatformType.ToString();
+            string platform = server.PlatformType.ToString();
             // The platform is part of the key, so each platform keeps its own cached module.
-            string key = "Modules_" + moduleName + "_" + type;
+            string key = "Modules_" + moduleName + "_" + platform;
             ModuleInfo info = null;
             try
             {
@@ -67,15 +67,15 @@ namespace ObdaDor.Agent.BL
                         if (!moduleFile.StartsWith(baseDirectory, StringComparison.OrdinalIgnoreCase))
                             throw new ArgumentException("Module path is outside the modules directory.", "moduleName");
 
-                        Assembly asb = Assembly.LoadFrom(moduleFile);
+                        Assembly assembly = Assembly.LoadFrom(moduleFile);
 
-                        Type[] types = asb.GetTypes();
+                        Type[] types = assembly.GetTypes();
                         Type typeToUse = null;
                         foreach (Type t in types)
                         {
                             // A type named after the platform wins. Otherwise the first
                             // IBasicModule type found is used.
-                            if (t.Name == type && t.GetInterface("IBasicModule") != null)
+                            if (t.Name == platform && t.GetInterface("IBasicModule") != null)
                             {
                                 typeToUse = t;
                                 break;
@@ -88,8 +88,8 @@ namespace ObdaDor.Agent.BL
                         // call tries again.
                         if (typeToUse != null)
                         {
-                            ObdaDor.Agent.Module.Basic.IBasicModule mod = (ObdaDor.Agent.Module.Basic.IBasicModule)asb.CreateInstance(typeToUse.FullName);
-                            Version v = asb.GetName().Version;
+                            ObdaDor.Agent.Module.Basic.IBasicModule mod = (ObdaDor.Agent.Module.Basic.IBasicModule)assembly.CreateInstance(typeToUse.FullName);
+                            Version v = assembly.GetName().Version;
                             info = new ModuleInfo(mod, v);
                             // 604800 seconds is 7 × 86400, one week.
                             ObdaDorCache.Instance.Insert(key, info, 604800d, true, true);
