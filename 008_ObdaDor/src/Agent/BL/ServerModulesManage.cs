@@ -103,8 +103,7 @@ namespace ObdaDor.Agent.BL
                             if (row.Item2.ShouldRun(now) && modules.TryGetValue(row.Item1.ModuleID, out module) && module.IsActive
                                 && servers != null && servers.TryGetValue(serverKey, out server) && runningRows.TryAdd(row.Item1.ID, true))
                             {
-                                var toRun = row;
-                                Task.Factory.StartNew(() => RunModule(cunique, module, server, toRun.Item1, toRun.Item2, now));
+                                Task.Factory.StartNew(() => RunModule(cunique, module, server, row.Item1, row.Item2, now));
                             }
                         }
                     }
