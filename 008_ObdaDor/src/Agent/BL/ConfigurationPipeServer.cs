@@ -237,9 +237,9 @@ namespace ObdaDor.Agent.BL
                                 {
                                     conn.Open();
                                     string query = "SELECT IS_SRVROLEMEMBER ('sysadmin') as 'admin'";
-                                    System.Data.SqlClient.SqlCommand Command = new System.Data.SqlClient.SqlCommand(query, conn);
-                                    Command.CommandType = CommandType.Text;
-                                    using (System.Data.SqlClient.SqlDataReader reader = Command.ExecuteReader())
+                                    System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(query, conn);
+                                    command.CommandType = CommandType.Text;
+                                    using (System.Data.SqlClient.SqlDataReader reader = command.ExecuteReader())
                                     {
                                         if (reader.Read())
                                         {
