@@ -19,11 +19,11 @@ namespace ObdaDor.Utils
         {
             get
             {
-                Boolean fil = false;
+                Boolean exists = false;
                 try
                 {
 
-                    lock (fileNumber)
+                    lock (fileNumbersLock)
                     {
                         if (fileKeyNumOfCount.Count > 0)
                         {
@@ -41,7 +41,7 @@ namespace ObdaDor.Utils
                                 Logger.WriteInfo("fileKeyNumOfCount", 0, "fileKeyNumOfCount Total-" + fileKeyNumOfCount.Count, null);
                             }
                             else
-                                fil = true;
+                                exists = true;
                         }
                     }
                 }
@@ -50,7 +50,7 @@ namespace ObdaDor.Utils
                     Logger.WriteInfo("FileBackUp.FileExists", 0, "FileBackUp", ee);
 
                 }
-                return fil;
+                return exists;
             }
         }
         public int FileExistsCount
@@ -89,7 +89,7 @@ namespace ObdaDor.Utils
                 return _instance;
             }
         }
-        private object fileNumber = new object();
+        private object fileNumbersLock = new object();
         private bool _FileBackUpRun = false;
 
         private FileBackUp()
@@ -115,8 +115,8 @@ namespace ObdaDor.Utils
                     if (fileNumbers.Count == 1800)
                     {
                         //File names limit is 1800
-                        var ss = from p in hdDirectory.GetFiles(fileName + "*.*") orderby p.CreationTime select p;
-                        var files = ss.ToArray();
+                        var oldestFirst = from p in hdDirectory.GetFiles(fileName + "*.*") orderby p.CreationTime select p;
+                        var files = oldestFirst.ToArray();
                         if (files.Length > 0)
                         {
                             files[0].Delete();
@@ -127,12 +127,12 @@ namespace ObdaDor.Utils
                     {
                         // Files are named {key}_{LastNumber}.mon, and LastNumber only ever goes up
                         // here, past the files an earlier run left, so names are not reused.
-                        while (File.Exists(FolderPath + @"\" + fileName + '_' + fileNumbers.LastNumber + FILE_TYPE))
+                        while (File.Exists(FolderPath + @"\" + fileName + FILE_NAME_DELIMITER + fileNumbers.LastNumber + FILE_TYPE))
                             fileNumbers.LastNumber++;
-                        using (FileStream FileStream = new FileStream(FolderPath + @"\" + fileName + '_' + fileNumbers.LastNumber + FILE_TYPE, FileMode.Create, FileAccess.Write))
+                        using (FileStream fileStream = new FileStream(FolderPath + @"\" + fileName + FILE_NAME_DELIMITER + fileNumbers.LastNumber + FILE_TYPE, FileMode.Create, FileAccess.Write))
                         {
-                            FileStream.Write(data, 0, data.Length);
-                            FileStream.Close();
+                            fileStream.Write(data, 0, data.Length);
+                            fileStream.Close();
                         }
 
                         fileNumbers.Count++;
@@ -187,7 +187,7 @@ namespace ObdaDor.Utils
 
                     // Dropping an emptied key keeps FileExists and FileExistsCount from counting
                     // it.
-                    lock (fileNumber)
+                    lock (fileNumbersLock)
                         if (fileNumbers.Count == 0)
                             fileKeyNumOfCount.Remove(key);
 
@@ -201,18 +201,15 @@ namespace ObdaDor.Utils
 
             // Covers every key, oldest first, so stored data can be read back in the order it was
             // saved.
-            var ss = from p in hdDirectory.GetFiles("*.mon")
-                     orderby p.CreationTime
-                     select p;
-            var files = ss.ToArray();
-            return files;
+            var oldestFirst = from p in hdDirectory.GetFiles("*" + FILE_TYPE)
+                              orderby p.CreationTime
+                              select p;
+            return oldestFirst.ToArray();
 
         }
         private FileNumbers GetFileNumbers(string fileName)
         {
-            FileNumbers fileNumbers = new FileNumbers();
-
-            lock (fileNumber)
+            lock (fileNumbersLock)
             {
                 if (!fileKeyNumOfCount.ContainsKey(fileName))
                 {

@@ -64,7 +64,7 @@ namespace ObdaDor.Tests
             SetField(backUp, "FolderPath", folder);
             SetField(backUp, "hdDirectory", new DirectoryInfo(folder));
             SetField(backUp, "fileKeyNumOfCount", new Dictionary<string, FileNumbers>());
-            SetField(backUp, "fileNumber", new object());
+            SetField(backUp, "fileNumbersLock", new object());
             SetField(typeof(FileBackUp), "_instance", backUp);
             return backUp;
         }
