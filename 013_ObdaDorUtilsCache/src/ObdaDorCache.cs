@@ -34,7 +34,7 @@ namespace ObdaDor.Utils.Cache
             {
                 if (instance == null)
                 {
-                    lock (obdaDorCache)
+                    lock (instanceLock)
                     {
                         if (instance == null)
                         {
@@ -49,7 +49,7 @@ namespace ObdaDor.Utils.Cache
 
         static ObdaDorCache instance;
 
-        static object obdaDorCache = new object();
+        static object instanceLock = new object();
 
         long cleanInterval = 0;
 
@@ -61,7 +61,7 @@ namespace ObdaDor.Utils.Cache
             cleanInterval = string.IsNullOrEmpty(ConfigurationManager.AppSettings["CacheCleanInterval"]) ?
                 600000L : Convert.ToInt64(ConfigurationManager.AppSettings["CacheCleanInterval"]);
 
-            double cacheDefTime = string.IsNullOrEmpty(ConfigurationManager.AppSettings["CacheIntervalInSeconds"]) ?
+            defCacheTime = string.IsNullOrEmpty(ConfigurationManager.AppSettings["CacheIntervalInSeconds"]) ?
                 604800d : Convert.ToDouble(ConfigurationManager.AppSettings["CacheIntervalInSeconds"]);
 
             cache = new ConcurrentDictionary<string, CacheObject>();
@@ -71,7 +71,6 @@ namespace ObdaDor.Utils.Cache
                 cleanUp = new Timer(new TimerCallback(this.CleanUp), null, cleanInterval, cleanInterval);
 
             syncObjects = new ConcurrentDictionary<string, object>();
-            defCacheTime = cacheDefTime;
         }
 
 
@@ -101,7 +100,7 @@ namespace ObdaDor.Utils.Cache
 	                    {
                             // An empty prefix matches every key, so everything is removed. A null
                             // searchKey throws.
-                            if (!item.Key.ToString().StartsWith(searchKey.ToString()))
+                            if (!item.Key.StartsWith(searchKey.ToString()))
                                 tempDictionary[item.Key] = item.Value;
 	                    }
                         cache = tempDictionary;
