@@ -8,7 +8,6 @@ using System.Web;
 using System.Xml.Linq;
 using ObdaDor.Agent.DAL;
 using System.Data.SqlClient;
-using ObdaDor.Utils.Cache;
 using ObdaDor.Agent.Module.Basic.Properties;
 using System.Collections.Concurrent;
 using System.IO;

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using ObdaDor.Agent.DAL;
 using System.Data;
 using System.Data.SqlClient;
-using ObdaDor.Utils.Cache;
 using ObdaDor.Agent.Module.Basic.Properties;
 using System.Collections.Concurrent;
 

@@ -6,7 +6,6 @@ using ObdaDor.Utils.Cache;
 using ObdaDor.Agent.DAL;
 using System.Data.SqlClient;
 using ObdaDor.Agent.BO;
-using ObdaDor.Utils.Cache;
 
 namespace ObdaDor.Agent.Module.Basic.MSSQL
 {
