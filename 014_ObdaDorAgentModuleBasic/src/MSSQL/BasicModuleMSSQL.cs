@@ -67,24 +67,24 @@ namespace ObdaDor.Agent.Module.Basic.MSSQL
                         // returned by a later call.
                         Task.Factory.StartNew(() =>
                         {
-                            Dictionary<string, List<string>> anewplanhadles = new Dictionary<string, List<string>>();
+                            Dictionary<string, List<string>> planHandlesBatch = new Dictionary<string, List<string>>();
 
                             foreach (KeyValuePair<string, List<string>> kvp in plan_handles.SqlplanhandleDic)                         
                             {
-                                anewplanhadles.Add(kvp.Key, kvp.Value);
+                                planHandlesBatch.Add(kvp.Key, kvp.Value);
 
                                 // Always true after the add, so GetQueryPlan runs once per plan
                                 // handle.
-                                if (anewplanhadles.Count > 0)
+                                if (planHandlesBatch.Count > 0)
                                 {
-                                    this.GetQueryPlan(server, anewplanhadles);
-                                    anewplanhadles = new Dictionary<string, List<string>>();
+                                    this.GetQueryPlan(server, planHandlesBatch);
+                                    planHandlesBatch = new Dictionary<string, List<string>>();
                                 }
                                    
                             }
 
-                            if (anewplanhadles.Count > 0)
-                                this.GetQueryPlan(server, anewplanhadles);
+                            if (planHandlesBatch.Count > 0)
+                                this.GetQueryPlan(server, planHandlesBatch);
 
                         });
                     }
