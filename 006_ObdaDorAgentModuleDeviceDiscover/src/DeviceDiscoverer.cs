@@ -21,7 +21,7 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
 
         public IData Run(IServer server, DateTime currentRunTime, System.Collections.Generic.Dictionary<string, string> options, int? cycleMilliSec)
         {
-            string template = "";
+            string errorMsg = "";
             // This 6000 ms timeout is passed to each of the three Discover calls, which run one
             // after another.
             int timeout = 6 * 1000; 
@@ -40,7 +40,7 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
 
                 // RunDiscovery catches its own exceptions and returns them as error XML rather
                 // than throwing.
-                template = RunDiscovery(timeout, server, options);
+                errorMsg = RunDiscovery(timeout, server, options);
 
                 foreach (NetworkDevice nd in netdevices)
                 {
@@ -55,17 +55,17 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
             catch (Exception ex)
             {
                 Logger.WriteError("ObdaDor.Agent.Module.DeviceDiscovery", 0, "Failed to retrieve devices information by SNMP", ex);
-                template = CreateErrorMsg("ObdaDor.Agent.Module.DeviceDiscovery", ex, "Run", server.DisplayName, server.ServerId, server.ServerTypeId, "");
+                errorMsg = CreateErrorMsg("ObdaDor.Agent.Module.DeviceDiscovery", ex, "Run", server.DisplayName, server.ServerId, server.ServerTypeId, "");
             }
 
             finally
             {
-                // Here template holds an ERROR element from RunDiscovery or from the catch above.
+                // Here errorMsg holds an ERROR element from RunDiscovery or from the catch above.
                 // It is added after any DEVICE elements, so devices found before a failure are
                 // still reported.
-                if (!string.IsNullOrEmpty(template))
+                if (!string.IsNullOrEmpty(errorMsg))
                 {
-                    XElement errorXml = XElement.Parse(template);
+                    XElement errorXml = XElement.Parse(errorMsg);
                     doc.Root.Add(errorXml);
                 }
 
@@ -95,7 +95,7 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
 
         private string RunDiscovery(int timeout, IServer server, Dictionary<string, string> options)
         {
-            string template = "";
+            string errorMsg = "";
             try
             {
                 // Create SNMP discoverer instance
@@ -120,9 +120,9 @@ namespace ObdaDor.Agent.Module.DeviceDiscovery
             catch (Exception ex)
             {                
                 Logger.WriteError("ObdaDor.Agent.Module.DeviceDiscovery", 0, "Error running discovery", ex);
-                template = CreateErrorMsg("ObdaDor.Agent.Module.DeviceDiscovery", ex, "RunDiscovery", server.DisplayName, server.ServerId, server.ServerTypeId, "");
+                errorMsg = CreateErrorMsg("ObdaDor.Agent.Module.DeviceDiscovery", ex, "RunDiscovery", server.DisplayName, server.ServerId, server.ServerTypeId, "");
             }
-            return template;
+            return errorMsg;
         }
 
         void discoverer_ExceptionRaised(object sender, ExceptionRaisedEventArgs e)
