@@ -71,6 +71,18 @@ namespace IIS.Tests
             Assert.Equal("SELECT 1", (string)node.Element("ACTIONS").Element("DATABASE").Element("STATEMENT"));
         }
 
+        /// <summary>Batches sent back to back, each on a connection of its own, all arrive.</summary>
+        [Fact]
+        public void BatchesSentBackToBackAllArrive()
+        {
+            Pipe.UseTestPipe();
+            string[] ids = Enumerable.Range(0, 1000).Select(i => Guid.NewGuid().ToString()).ToArray();
+            foreach (string id in ids) Write("{\"List\":[{\"UniqueId\":\"" + id + "\"}]}");
+
+            var received = Pipe.WaitFor(ids);
+            Assert.Empty(ids.Where(id => !received.ContainsKey(id)));
+        }
+
         /// <summary>A StreamString frame that arrives on a pipe in two pieces is read whole.</summary>
         [Fact]
         public void StreamStringReadsAFrameThatArrivesInPieces()

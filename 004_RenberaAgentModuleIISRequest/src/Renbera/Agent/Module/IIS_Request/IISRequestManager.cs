@@ -54,21 +54,25 @@ namespace Renbera.Agent.Module.IIS_Request
 
         private static void Listen()
         {
+            NamedPipeServerStream server = null;
             while (true)
             {
-                NamedPipeServerStream server = null;
                 try
                 {
-                    server = CreateServer();
+                    if (server == null) server = CreateServer();
                     server.WaitForConnection();
-                    // The next connection is accepted while this one is read.
+                    // The next connection is accepted while this one is read. The next instance
+                    // is made first: on Unix the pipe goes away with its last open instance, and
+                    // a sender already connected to it would lose its batch.
                     NamedPipeServerStream connection = server;
+                    server = CreateServer();
                     ThreadPool.QueueUserWorkItem(delegate { Read(connection); });
                 }
                 catch (Exception ex)
                 {
                     Logger.WriteError("IIS_REQUEST", 0, "Pipe " + PipeName + " failed", ex);
                     if (server != null) server.Dispose();
+                    server = null;
                     Thread.Sleep(1000);
                 }
             }
